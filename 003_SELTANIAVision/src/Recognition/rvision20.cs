@@ -692,6 +692,12 @@ namespace SELTANIA.Vision.Util
         return def;
       }
     }
+
+    // Sets the property for this process; getProperty reads it back from the environment.
+    public static void setProperty( String name, String value)
+    {
+      Environment.SetEnvironmentVariable( name, value);
+    }
   }
 }
 namespace SELTANIA.Vision.Progress
