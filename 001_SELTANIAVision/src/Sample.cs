@@ -41,7 +41,7 @@ namespace SELTANIA.Vision {
 		/// File names in the test set are relative to this folder, which is itself relative to the
 		/// working directory.
 		/// </summary>
-		private string dir = @"images\";  	
+		private string dir = "images/";  	
 
 		public Sample() {			
 		}
