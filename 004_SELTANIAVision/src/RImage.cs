@@ -190,7 +190,7 @@ public  int getGreyPixel(double row,double col) {
   public void setRPixel(int row,int col,int val) {
      int pixel = getPixel(row,col);
      pixel = (pixel & 0x00ffff) | (val << 16);  
-     setPixel(col,row,pixel); 
+     setPixel(row,col,pixel); 
   
   }
   
@@ -203,7 +203,7 @@ public  int getGreyPixel(double row,double col) {
   public void setGPixel(int row,int col,int val) {
      int pixel = getPixel(row,col);
      pixel = (pixel & 0xff00ff) | (val << 8);  
-     setPixel(col,row,pixel);
+     setPixel(row,col,pixel);
   }
   
   
@@ -214,7 +214,7 @@ public  int getGreyPixel(double row,double col) {
   public void setBPixel(int row,int col,int val) {
      int pixel = getPixel(row,col);
      pixel = (pixel & 0xffff00) | val;
-     setPixel(col,row,pixel);
+     setPixel(row,col,pixel);
   }
 
   
