@@ -4,6 +4,7 @@
 # so no bar touches the edge after rotation.
 # Names: ean128_A_S = GS1-128 with an (01) GTIN, rotated A degrees, zint scale S;
 # ima_300dpi_90 = 300 dpi, rotated 90; scan_* and barcode_scan* = a little blurred and
+# greyed, as a scanner gives them; code128_180.png (not in the test set) = Code 128 turned upside down.
 set -euo pipefail
 cd "$(dirname "$0")"
 tmp=$(mktemp -d)
@@ -52,3 +53,4 @@ make barcode_scan7_i125.png 0 2 -b C25INTER -d "0987654321" -- -blur 0x0.7 -leve
 make barcode_scan3_code128.png 0 2 -b CODE128 -d "SCAN-128" -- -blur 0x0.7 -level -10%,110%
 make barcode_scan5_ean13.png 0 2 -b EANX -d "501234567890" -- -blur 0x0.7 -level -10%,110%
 make barcode_scan_code39.png 0 2 -b CODE39 -d "SCAN39" -- -blur 0x0.7 -level -10%,110%
+make code128_180.png 180 2 -b CODE128 -d "ABC-1234"

@@ -398,6 +398,8 @@ public  class Code128Parser : BarcodeParser {
 		bool result = parse128();
 		if (!result) {
 			reverseBarcode();
+			// The forward pass may have narrowed startPatterns to one start code.
+			startPatterns = new string[] { STARTA, STARTB, STARTC };
 			result = parse128();
 		}
 		return result;
