@@ -9,7 +9,7 @@ namespace SELTANIA.Vision.Tests
 	public class Barcode1DReaderTests
 	{
 		// Loads a file of images/ as Sample does.
-		private static RImage load(string file)
+		internal static RImage load(string file)
 		{
 			return new RImage((Bitmap)new Sample().loadImage(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", file)));
 		}

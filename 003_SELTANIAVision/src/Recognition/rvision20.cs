@@ -97,6 +97,14 @@ namespace SELTANIA.Vision.Recognition
         pLines = lines;
       int x = (int)px;
       int y = (int)py;
+      Bitmap img = new Bitmap( 2000, 2000, PixelFormat.Format24bppRgb);
+      Graphics g2 = Graphics.FromImage( img);
+      g2.FillRectangle ( new SolidBrush( Color.White), 0, 0, 2000, 2000);
+      if( backImage != null)
+        g2.DrawImage( backImage, 0, 0);
+      render( g2, pLines, x, y);
+      g2.Dispose();
+      img.Save( file, ImageFormat.Jpeg);
     } // exportToJPG
   }
 }
