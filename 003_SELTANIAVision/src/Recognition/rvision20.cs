@@ -146,10 +146,10 @@ namespace SELTANIA.Vision.Recognition
       int backgroundTesting = 1;
 
       // Row-major scan: the start is the topmost, then leftmost, pixel that is still equal to
-      // background.
-      for( int y = 0; (y < image.getHeight()) && (p1 == null); y++)
+      // background. RImage counts the last column and row as outside, so the scan stops before them.
+      for( int y = 0; (y < image.getHeight() - 1) && (p1 == null); y++)
       {
-        for( int x = 0; (x < image.getWidth()) && (p1 == null); x++)
+        for( int x = 0; (x < image.getWidth() - 1) && (p1 == null); x++)
         {
           if( image.getPixel( y, x) == background)
           {
@@ -208,7 +208,7 @@ namespace SELTANIA.Vision.Recognition
       for( int i = 0; i < d.GetLength( 0); i++)
       {
         RPoint pNext = new RPoint( p.x + d[ i][ 0], p.y + d[ i][ 1]);
-        if( ( pNext.x < image.getWidth()) && (pNext.y < image.getHeight()))
+        if( ( pNext.x < image.getWidth() - 1) && (pNext.y < image.getHeight() - 1))
           if( ( pNext.x >= 0) && (pNext.y >= 0))
             if( image.getPixel( (int)pNext.y, (int)pNext.x) == foreground)
               return pNext;
