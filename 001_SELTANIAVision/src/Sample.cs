@@ -73,21 +73,22 @@ namespace SELTANIA.Vision {
 		}
 
 		public void scanImage(string file, int type) {	  
-			Bitmap image = (Bitmap)loadImage(dir+file);
+			using (Bitmap image = (Bitmap)loadImage(dir+file)) {
 
-			Barcode1DReader reader = new Barcode1DReader();
-			System.Console.WriteLine("Start "+DateTime.Now);			 
-			reader.setSymbologies(type);						
-			BarcodeData[] retArr = reader.scan(new RImage(image));	
+				Barcode1DReader reader = new Barcode1DReader();
+				System.Console.WriteLine("Start "+DateTime.Now);			 
+				reader.setSymbologies(type);						
+				BarcodeData[] retArr = reader.scan(new RImage(image));	
    
-			// An empty result still prints the end time, so start and end appear for every file,
-			// found or not.
-			if(retArr.GetLength(0)==0)
-				System.Console.WriteLine("*** NO BARCODE FOUND ***");
-			System.Console.WriteLine("End "+DateTime.Now);	
+				// An empty result still prints the end time, so start and end appear for every file,
+				// found or not.
+				if(retArr.GetLength(0)==0)
+					System.Console.WriteLine("*** NO BARCODE FOUND ***");
+				System.Console.WriteLine("End "+DateTime.Now);	
 
-			for(int i=0; i<retArr.GetLength(0); i++) {
-				System.Console.WriteLine("Barcode  found "+retArr[i].ToString());				
+				for(int i=0; i<retArr.GetLength(0); i++) {
+					System.Console.WriteLine("Barcode  found "+retArr[i].ToString());				
+				}
 			}
 
 		}
@@ -103,6 +104,7 @@ namespace SELTANIA.Vision {
 			Graphics gr = Graphics.FromImage(bm);
 			gr.DrawImage(image, 0, 0, image.Width, image.Height);
 			gr.Dispose();
+			image.Dispose();
 			return bm;
 		}
 
