@@ -79,6 +79,7 @@ public class Sample
         reader.setSymbologies(type)                                             ;
         // setSymbologies must come before scan so only the expected type is searched.
         BarcodeData[]   barcodes=reader.scan(new RImage(bmpImage))              ;
+        bmpImage.Dispose()                                                      ;
         
         // An empty result prints a notice; the loop below then writes nothing.
         if( barcodes.GetLength(0)==0 ) Console.WriteLine("*** NO BARCODE FOUND ***")         ;
@@ -97,8 +98,9 @@ public class Sample
         Bitmap               tmp =new Bitmap(img.Width, img.Height, PixelFormat.Format24bppRgb);
       
         Graphics graphics = Graphics.FromImage(tmp);
-        graphics.DrawImage(img, 0, 0);
+        graphics.DrawImage(img, 0, 0, img.Width, img.Height);
         graphics.Dispose();
+        img.Dispose();
       
         return tmp;
     }
