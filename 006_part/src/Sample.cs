@@ -85,6 +85,7 @@ public class Sample
         bcr_reader.setSymbologies(type);
 
         BarcodeData[] results = bcr_reader.scan( new RImage( image ) );
+        image.Dispose();
 
         // An empty result array is reported before the end time is printed; found barcodes are
         // listed after it.
@@ -113,8 +114,9 @@ public class Sample
         System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage(new_img);
         // Drawing onto a fresh 24bpp RGB bitmap converts every input format (indexed GIF, paletted
         // or alpha PNG) to one pixel layout before it reaches RImage.
-        graph.DrawImage( img, 0, 0);
+        graph.DrawImage( img, 0, 0, img.Width, img.Height);
         graph.Dispose();
+        img.Dispose();
 
         return new_img;
     }
