@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using Xunit;
 using SELTANIA.Vision;
 using SELTANIA.Vision.Progress;
+using SELTANIA.Vision.Progress.core;
+using SELTANIA.Vision.Recognition;
 using SELTANIA.Vision.Util;
 
 namespace SELTANIA.Vision.Tests
@@ -50,6 +53,19 @@ namespace SELTANIA.Vision.Tests
 		public void scanReadsCode128UpsideDown()
 		{
 			assertRead(scan("code128_180.png", Barcode1DReader.CODE128), Barcode1DReader.CODE128, "ABC-1234");
+		}
+
+		[Fact]
+		public void scanReadsUpcEUpsideDown()
+		{
+			Bitmap label = load("upce.png").getImage();
+			Bitmap turned = new Bitmap(label.Width, label.Height, PixelFormat.Format24bppRgb);
+			for (int x = 0; x < label.Width; x++)
+				for (int y = 0; y < label.Height; y++)
+					turned.SetPixel(label.Width - 1 - x, label.Height - 1 - y, label.GetPixel(x, y));
+			Barcode1DReader reader = new Barcode1DReader();
+			reader.setSymbologies(Barcode1DReader.UPCE);
+			assertRead(reader.scan(new RImage(turned)), Barcode1DReader.UPCE, "12345000065");
 		}
 
 		[Fact]
@@ -117,6 +133,26 @@ namespace SELTANIA.Vision.Tests
 				Assert.Empty(scan("ean8.png", Barcode1DReader.EAN8));
 			} finally {
 				SystemProperties.setProperty("maxArea", maxArea);
+			}
+		}
+
+		[Fact]
+		public void scanLineWidthsWriteNoFileOutsideDebugMode()
+		{
+			RImage image = ImageTools.toBackWhite(load("ean8.png"));
+			VectorizedImage vectorized = new PAVectorizer().vectorize(image);
+			ProgressMonitor monitor = new ProgressMonitor(null, 1);
+			Barcode1DObject candidate = (Barcode1DObject)new Barcode1DFinder(monitor).findBarcodes(vectorized, image, false).elementAt(0);
+			string workingDirectory = Directory.GetCurrentDirectory();
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			try {
+				Directory.SetCurrentDirectory(folder);
+				Assert.NotEmpty(new BarsReader(monitor).convertBarsToWidths(BarsReader.ALG_LINE, image, candidate));
+				Assert.Empty(Directory.GetFiles(folder));
+			} finally {
+				Directory.SetCurrentDirectory(workingDirectory);
+				Directory.Delete(folder, true);
 			}
 		}
 

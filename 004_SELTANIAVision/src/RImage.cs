@@ -41,10 +41,10 @@ public class RImage {
       BitmapData bmd=null;
       
       Rectangle rect = new Rectangle(0,0,width,height);
-      bmd = im.LockBits(rect,ImageLockMode.ReadOnly,im.PixelFormat);
+      bmd = im.LockBits(rect,ImageLockMode.ReadOnly,im.PixelFormat == PixelFormat.Format32bppArgb ? im.PixelFormat : PixelFormat.Format24bppRgb);
       
-   // Bytes per pixel: 4 only for 32bpp ARGB, otherwise 3; other pixel formats are still read with
-   // a stride of 3.
+   // Bytes per pixel: 4 only for 32bpp ARGB, otherwise 3; other pixel formats are locked as 24bpp
+   // RGB, so they are read with a stride of 3.
    int pitch = 3;
    if (im.PixelFormat == PixelFormat.Format32bppArgb)
          pitch = 4;
@@ -106,7 +106,8 @@ public class RImage {
      Graphics graphics = Graphics.FromImage(image2);
      
      // White fill first, so transparent areas of the source become white in the 24bpp copy.
-     graphics.FillRectangle(new SolidBrush(Color.White),new Rectangle(0,0,width,height));
+     using (SolidBrush white = new SolidBrush(Color.White))
+        graphics.FillRectangle(white,new Rectangle(0,0,width,height));
 
      graphics.DrawImage(image,0,0,width,height);
      graphics.Dispose();

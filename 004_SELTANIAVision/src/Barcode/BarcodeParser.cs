@@ -308,9 +308,6 @@ public class BarcodeParser {
    protected bool initializePatterns() {
      
      if (initializedPatterns) return true;
-     // Set before checking, so after a false return later calls return true without relearning
-     // until resetPointer.
-     initializedPatterns=true;
 
      string patternString="";
      double[] pattern=null;
@@ -368,6 +365,8 @@ public class BarcodeParser {
 
 
      completePattern();
+     // Set only once learned, so after a false return later calls try again and fail as well.
+     initializedPatterns=true;
      
      return true;
 

@@ -321,8 +321,11 @@ namespace SELTANIA.Vision.Barcode
 			}
 			else
 			{
-				// num1 is not tested for -1 here, so an unreadable final character makes the array
-				// lookup throw.
+				if(num1 == -1)
+				{
+					addDebug("Pattern not recognized: " + pattern);
+					return false;
+				}
 				addToCode(set39[num1][0]);
 			}
 			

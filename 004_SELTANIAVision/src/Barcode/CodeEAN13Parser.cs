@@ -151,6 +151,7 @@ public class CodeEAN13Parser : BarcodeParser {
 		bool result = parse13();
 		if (!result) {
 			reverseBarcode();
+			code = "";
 			result = parse13();
 		}
 
@@ -193,7 +194,10 @@ public class CodeEAN13Parser : BarcodeParser {
 
 		int CODE = getPatternIndex(setEANCode,set);
 
-		// If set matches no entry, CODE is -1 and "-1" is prefixed to the code.
+		if (CODE == -1) {
+			addDebug( "Parity not recognized: "+set);
+			return false;
+		}
 		code = CODE + code;
 
 		pattern = getPattern(5,true, new string[] { CENTER });
@@ -214,12 +218,12 @@ public class CodeEAN13Parser : BarcodeParser {
 				return false;
 			}
 			string c = setEANRight[index][0];
-			// The check digit is compared with the computed one, but a mismatch is only logged and
-			// decoding goes on.
+			// The check digit is compared with the computed one; a mismatch fails the parse.
 			if (i == 5) {
 				string s1 = UPCEANCheck(code);
 				if (!c.Equals(s1)) {
 					addDebug( "Checksum does not match: "+c+" <> "+ s1);
+					return false;
 				}
 			}
 			addToCode(c);

@@ -25,6 +25,7 @@ namespace SELTANIA.Vision.Barcode
 			bool result = parse8();
 			if (!result) {
 				reverseBarcode();
+				code = "";
 				result = parse8();
 			}
 			
@@ -75,6 +76,7 @@ namespace SELTANIA.Vision.Barcode
 					string s1 = UPCEANCheck(code);
 					if (!c.Equals(s1)) {
 						addDebug( "Checksum does not match: "+c+" <> "+ s1);
+						return false;
 					}
 				}
 				addToCode(c);

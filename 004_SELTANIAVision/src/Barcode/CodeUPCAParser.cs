@@ -60,6 +60,7 @@ namespace SELTANIA.Vision.Barcode
 			{ // try to search backwards
 
 				reverseBarcode();
+				code = "";
 				result = parseUPCA();
 			}
 			return result;
@@ -116,9 +117,8 @@ namespace SELTANIA.Vision.Barcode
 					string text2 = UPCEANCheck(code);
 					if (!text.Equals(text2))
 					{
-						// A mismatch is only logged; the digit is still appended and the parse
-						// succeeds.
 						addDebug("Checksum does not match: " + text + " <> " + text2);
+						return false;
 					}
 				}
 				addToCode(text);

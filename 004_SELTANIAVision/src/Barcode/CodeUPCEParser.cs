@@ -66,6 +66,7 @@ namespace SELTANIA.Vision.Barcode
 			{ // try to search backwards
 
 				reverseBarcode();
+				code = "";
 				result = parseUPCE();
 			}
 			return result;
@@ -107,9 +108,10 @@ namespace SELTANIA.Vision.Barcode
 				// in digit order 0 to 9.
 				addToCode(setEANLeftA[num][0]);
 			}
-			// The parity string's index in either table is taken as the check digit; which table
-			// matched is not kept.
+			// The parity string's index in either table is taken as the check digit; a match in the
+			// system 1 table puts the number system digit 1 in front.
 			int patternIndex = getPatternIndex(UPCESystem0, text);
+			string system = patternIndex == -1 ? "1" : "";
 			if (patternIndex == -1)
 				patternIndex = getPatternIndex(UPCESystem1, text);
 			if (patternIndex == -1)
@@ -148,13 +150,13 @@ namespace SELTANIA.Vision.Barcode
 			// Converts the parity index into the digit string that becomes the trailing check
 			// digit.
 			string str = string.Concat(patternIndex);
-			string text3 = UPCEANCheck(text2);
+			string text3 = UPCEANCheck(system + text2);
 			if (!text3.Equals(str))
 			{
-				// A checksum mismatch is only logged; the code is still returned as valid.
 				addDebug("Checksum does not match: " + text3 + " <> " + str);
+				return false;
 			}
-			code = text2 + str;
+			code = system + text2 + str;
 			return true;
 		}
 		public override int getSymbology()

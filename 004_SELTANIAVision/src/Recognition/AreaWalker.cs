@@ -23,6 +23,7 @@ namespace SELTANIA.Vision.Recognition
 			image = im;
 			if (initVisited)
 				image.initializeVisited();
+			image.setVisited(p);
 			pendingPoints.addElement(p);
 		}
 		/// <summary>

@@ -143,6 +143,9 @@ namespace SELTANIA.Vision.Recognition
 		{
 			if (System.Math.Abs(a1 - a2) < diff)
 				return true;
+			// The same direction on either side of the 0/360 seam, such as 268 and -88.
+			if (System.Math.Abs(System.Math.Abs(a1 - a2) - 360.0) < diff)
+				return true;
 			double num = a1 + 180.0;
 			if (num > 360.0)
 				num -= 360.0;

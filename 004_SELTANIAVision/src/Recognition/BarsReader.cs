@@ -107,27 +107,29 @@ namespace SELTANIA.Vision.Recognition{
 				point0 = point;
 		 		point = walker.getNextPoint();
 		 	}
-		 	imageDebugger.export("c:\\a\\scanline.png");
+		 	// Written into the working directory in debug mode only, as the reader's other images.
+		 	if ( SystemProperties.getDebug() ) imageDebugger.export("scanline.png");
          	// Saves the last run, which has no later color change to record it.
          	v1.addElement( new RInteger(prev) );
 			v.addElement( new RInteger(cur) );
 		 	// Background runs at either end are quiet zone, not gaps, so they are dropped; v and
 		 	// v1 stay index-aligned.
-		 	if ( Convert.ToInt32(v1.elementAt( v1.size()-1 )) == RImage.BACKGROUND ) {
+		 	if ( ((RInteger)v1.elementAt( v1.size()-1 )).intValue() == RImage.BACKGROUND ) {
 		 		v.RemoveAt( v1.size()-1 );
 		 		v1.RemoveAt( v1.size()-1 );
 		 	}
-			if ( Convert.ToInt32(v1.elementAt( 0 )) == RImage.BACKGROUND ) {
+			if ( v1.size() > 0 && ((RInteger)v1.elementAt( 0 )).intValue() == RImage.BACKGROUND ) {
 				v.RemoveAt( 0 );
 		 		v1.RemoveAt( 0 );
 			}
 		 	double[] darr = new double[v.size()];
 		 	for ( int i=0; i<v.size(); i++ ) {
-		 		darr[i] = Convert.ToInt32(v.elementAt(i));
+		 		darr[i] = ((RInteger)v.elementAt(i)).intValue();
 		 	}
 	        // The widths are scaled to the narrowest run. For example, runs of 3, 6 and 9 give 1,
-	        // 2 and 3; 4.5/3=1.5 rounds to 2 and is reported as uncertain.
-	        double mW = darr[0];
+	        // 2 and 3; 4.5/3=1.5 rounds to 2 and is reported as uncertain. A line of background
+	        // alone gives no widths.
+	        double mW = double.MaxValue;
 		 	for ( int i=0; i<darr.GetLength(0); i++ ) {
 		 		if ( darr[i]<mW ) mW = darr[i];
 		 	}
@@ -188,11 +190,11 @@ namespace SELTANIA.Vision.Recognition{
 		public int getAreaSize( RImage image, RPoint startingPoint, int black ) {
 			Vector points = new Vector();
 			bool[,] visited = new bool[image.getWidth(), image.getHeight()];
+			visited[(int)startingPoint.x,(int)startingPoint.y] = true;
 			int ret = 1;
 			RPoint point = startingPoint;
 			while ( point != null ) {
-				// The guards are > 1 rather than >= 1, so row and column 0 are never entered.
-				if ( point.x > 1 ) {
+				if ( point.x > 0 ) {
 					RPoint p1 = new RPoint( point.x-1, point.y );
 					if ( !visited[(int)p1.x,(int)p1.y] ) {
 						if ( image.getPixel( p1 ) == black ) {
@@ -212,7 +214,7 @@ namespace SELTANIA.Vision.Recognition{
 					}
 					visited[(int)p2.x,(int)p2.y] = true;
 				}
-				if ( point.y > 1 ) {
+				if ( point.y > 0 ) {
 					RPoint p3 = new RPoint( point.x, point.y-1 );
 					if ( !visited[(int)p3.x,(int)p3.y] ) {
 						if ( image.getPixel( p3 ) == black ) {
@@ -257,7 +259,7 @@ namespace SELTANIA.Vision.Recognition{
 			visited[(int)point.x,(int)point.y] = true;
 			int rs = 0;
 			while ( point != null ) {
-				if ( point.x > 1 ) {
+				if ( point.x > 0 ) {
 					RPoint p1 = new RPoint( point.x-1, point.y );
 					if ( !visited[(int)p1.x,(int)p1.y] && pol.contains((int)p1.x,(int)p1.y) ) {
 						if ( image.getPixel( p1 ) == color ) ret++;
@@ -275,7 +277,7 @@ namespace SELTANIA.Vision.Recognition{
 					}
 					visited[(int)p2.x,(int)p2.y] = true;
 				}
-				if ( point.y > 1 ) {
+				if ( point.y > 0 ) {
 					RPoint p3 = new RPoint( point.x, point.y-1 );
 					if ( !visited[(int)p3.x,(int)p3.y]  && pol.contains((int)p3.x,(int)p3.y)) {
 						if ( image.getPixel( p3 ) == color ) ret++;

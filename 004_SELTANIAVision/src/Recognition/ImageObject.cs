@@ -16,6 +16,7 @@ namespace SELTANIA.Vision.Recognition {
 		private Line longPA = null;
 		private Line realPA = null;
 		private RPoint[] perimeterPixels = null;
+		private int perimeterLength = 0;
 		private double maxLength = 0;
 		
 		internal RPoint nearestCorner = new RPoint( 999999, 999999 );
@@ -71,6 +72,7 @@ namespace SELTANIA.Vision.Recognition {
 				p1 = walker.getNextPoint();
 			}
 			perimeterPixels = new RPoint[ppVector.size()];
+			perimeterLength = perimeterPixels.Length;
 			for (int i=0; i<perimeterPixels.Length; i++)
 				perimeterPixels[i] =(RPoint)ppVector.elementAt(i);
 			// Center of mass is the pixel mean; area is at least 1 when the walker returns the
@@ -88,7 +90,7 @@ namespace SELTANIA.Vision.Recognition {
 			return area;
 		}
 		public int getPerimeterLength() {
-			return perimeterPixels.Length;
+			return perimeterLength;
 		}
 		public Line getPA() {
 			return realPA;
@@ -96,7 +98,7 @@ namespace SELTANIA.Vision.Recognition {
 
 		/// <summary>
 		/// Runs only once; the perimeter pixels are released at the end, so a second call would
-		/// have nothing to work on.
+		/// have nothing to work on. getPerimeterLength keeps its count.
 		/// </summary>
 		public void calculatePA( RImage image ) {
 			if ( longPA != null ) return;
