@@ -231,6 +231,7 @@ namespace SELTANIA.Vision
                 }
                 //Now try the decoding algorithm fo all the symbology types
                 BarcodeData barcodeData = null;
+                int firstFound = barcodes.size();
              
                 
                 if ((symbologies & CODE128) > 0)
@@ -308,11 +309,10 @@ namespace SELTANIA.Vision
                 }
 
 
-                // barcodeData holds only the result of the last enabled parser, so the candidate's
-                // corner is written only to that result.
-                if (barcodeData != null)
+                // Every result of this candidate gets its corner.
+                for (int f = firstFound; f < barcodes.size(); f++)
                 {
-
+                    barcodeData = (BarcodeData)barcodes.elementAt(f);
                     barcodeData.x = (int)candidate.corner1.x;
                     barcodeData.y = (int)candidate.corner1.y;
 

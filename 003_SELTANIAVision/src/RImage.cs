@@ -39,10 +39,9 @@ namespace SELTANIA.Vision
             Rectangle rec = new Rectangle(0, 0, width, height);
             
 
-            // The lock uses the bitmap's own pixel format, so the byte layout read below depends
-            // on that format. Only 32bpp ARGB gets 4 bytes per pixel; every other format is read
-            // as 3 bytes per pixel.
-            bimmapData = im.LockBits(rec, System.Drawing.Imaging.ImageLockMode.ReadOnly, im.PixelFormat);
+            // Only 32bpp ARGB is locked in its own format, with 4 bytes per pixel; every other
+            // format is locked as 24bpp RGB, so it is read as 3 bytes per pixel.
+            bimmapData = im.LockBits(rec, System.Drawing.Imaging.ImageLockMode.ReadOnly, im.PixelFormat == PixelFormat.Format32bppArgb ? im.PixelFormat : PixelFormat.Format24bppRgb);
 
 
             int bytesPerPixel = 3;
@@ -106,9 +105,10 @@ namespace SELTANIA.Vision
 
             Bitmap bmp1 = new Bitmap(width,height,PixelFormat.Format24bppRgb);
             Graphics g = Graphics.FromImage(bmp1);
-            g.FillRectangle(new SolidBrush(Color.White), new Rectangle(0, 0, width, height));
+            using (SolidBrush white = new SolidBrush(Color.White))
+                g.FillRectangle(white, new Rectangle(0, 0, width, height));
 
-            g.DrawImage(image, 0, 0);
+            g.DrawImage(image, 0, 0, width, height);
             g.Dispose();
             g = null;
             RImage im = new RImage(bmp1);

@@ -247,7 +247,7 @@ namespace SELTANIA.Vision.Barcode
         }
 
         /// <summary>
-        /// Runs once until reset. It learns module widths from the start pattern when there is
+        /// Runs until it succeeds, then once until reset. It learns module widths from the start pattern when there is
         /// exactly one, otherwise from the end pattern at the tail of the widths. Returns false if
         /// a repeated module width differs from the first one seen by more than 50%.
         /// </summary>
@@ -256,8 +256,6 @@ namespace SELTANIA.Vision.Barcode
 
             if (initializedPatterns)
                 return true;
-
-            initializedPatterns = true;
 
 
 
@@ -327,6 +325,8 @@ namespace SELTANIA.Vision.Barcode
 
             }
             completePattern();
+            // Only a learned set counts as done, so after a false return the next call fails too.
+            initializedPatterns = true;
             return true;
         }
 

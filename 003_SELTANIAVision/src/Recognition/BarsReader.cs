@@ -138,28 +138,29 @@ namespace SELTANIA.Vision.Recognition
                 ant = p;
                 p = aw.getNextPoint();
             }
-            id.export("c:\\a\\scanline.png");
+            // Written into the working directory in debug mode only, as the reader's other images.
+            if (SystemProperties.getDebug()) id.export("scanline.png");
             colorsV.addElement(new RInteger(actualColor));
             dimV.addElement(new RInteger(dim));
 
 		    // Background runs at either end are quiet zone, not bars, so they are dropped. The
 		    // last one is removed first so index 0 is not shifted.
-		    if (Convert.ToInt32(colorsV.elementAt(colorsV.size() - 1)) == RImage.BACKGROUND) {
+		    if (((RInteger)colorsV.elementAt(colorsV.size() - 1)).intValue() == RImage.BACKGROUND) {
 			    dimV.RemoveAt(colorsV.size() - 1);
 			    colorsV.RemoveAt(colorsV.size() - 1);
 		    }
-		    if (Convert.ToInt32(colorsV.elementAt(0)) == RImage.BACKGROUND) {
+		    if (colorsV.size() > 0 && ((RInteger)colorsV.elementAt(0)).intValue() == RImage.BACKGROUND) {
 			    dimV.RemoveAt(0);
 			    colorsV.RemoveAt(0);
 		    }
 		    double[] dims = new double[dimV.size()];
 
 		    for (int i = 0; i < dimV.size(); i++) {
-			    dims[i] = Convert.ToInt32(dimV.elementAt(i));
+			    dims[i] = ((RInteger)dimV.elementAt(i)).intValue();
 		    }
 
-		    // calculate minimum dim
-		    double minimumDim = dims[0];
+		    // calculate minimum dim; a line of background alone gives no widths
+		    double minimumDim = double.MaxValue;
 		    for (int i = 0; i < dims.GetLength(0); i++) {
 			    if (dims[i] < minimumDim) minimumDim = dims[i];
 		    }
@@ -236,10 +237,11 @@ namespace SELTANIA.Vision.Recognition
 	    public int getAreaSize(RImage image, RPoint startingPoint, int black) {
 		    Vector v = new Vector();
 		    bool[,] be = new bool[image.getWidth(), image.getHeight()];
+		    be[(int) startingPoint.x, (int) startingPoint.y] = true;
 		    int cuantos = 1;
 		    RPoint p = startingPoint;
 		    while (p != null) {
-			    if (p.x > 1) {
+			    if (p.x > 0) {
 				    RPoint p2 = new RPoint(p.x - 1, p.y);
 				    if (!be[(int) p2.x, (int) p2.y]) {
 					    if (image.getPixel(p2) == black) {
@@ -260,7 +262,7 @@ namespace SELTANIA.Vision.Recognition
 				    }
 				    be[(int) p2.x, (int) p2.y] = true;
 			    }
-			    if (p.y > 1) {
+			    if (p.y > 0) {
 				    RPoint p2 = new RPoint(p.x, p.y - 1);
 				    if (!be[(int) p2.x, (int) p2.y]) {
 					    if (image.getPixel(p2) == black) {
@@ -303,7 +305,7 @@ namespace SELTANIA.Vision.Recognition
 		    if (image.getPixel(p) == color) cuantos++;
 		    be[(int) p.x, (int) p.y] = true;
 		    while (p != null) {
-			    if (p.x > 1) {
+			    if (p.x > 0) {
 				    RPoint p2 = new RPoint(p.x - 1, p.y);
 				    // Neighbours inside the polygon are queued whatever their colour, so the fill
 				    // can cross bars, but only pixels of the given colour are counted.
@@ -322,7 +324,7 @@ namespace SELTANIA.Vision.Recognition
 				    }
 				    be[(int) p2.x, (int) p2.y] = true;
 			    }
-			    if (p.y > 1) {
+			    if (p.y > 0) {
 				    RPoint p2 = new RPoint(p.x, p.y - 1);
 				    if (!be[(int) p2.x, (int) p2.y] && pol.contains((int) p2.x, (int) p2.y)) {
 					    if (image.getPixel(p2) == color) cuantos++;

@@ -123,7 +123,7 @@ namespace SELTANIA.Vision.Recognition
       
 			// [x] = (bc' - b'c)/(ab' - ba')
 			// [y] = (ac' - a'c)/(ba' - b'a)  
-            double y = Math.Abs((line.a * c - a * line.c) / d);
+            double y = -(line.a * c - a * line.c) / d;
 			// x =   -by-c   
 			//        -a
 			double x= 0;

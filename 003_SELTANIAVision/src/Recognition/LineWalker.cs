@@ -57,10 +57,9 @@ namespace SELTANIA.Vision.Recognition
         /// </returns>
         public RPoint getNextPoint()
         {
-            // Stops once both offsets have passed the end, or an axis has no extent. The first
-            // point returned is already one step past the start, and the last one can overshoot
-            // the end.
-            if ((Math.Abs(pointerY) > Math.Abs(this.h) || this.h == 0) && (Math.Abs(pointerX) > Math.Abs(this.w) || this.w == 0))
+            // Stops once both offsets have reached the end, or an axis has no extent. The first
+            // point returned is already one step past the start, and the last one is the end.
+            if ((Math.Abs(pointerY) >= Math.Abs(this.h) || this.h == 0) && (Math.Abs(pointerX) >= Math.Abs(this.w) || this.w == 0))
                 return null;
             // The steps are added before the point is built, so the start point itself is never
             // returned.

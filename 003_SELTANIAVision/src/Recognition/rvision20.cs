@@ -57,8 +57,8 @@ namespace SELTANIA.Vision.Recognition
           Line l = (Line)pLines.elementAt( i);
           // Colours cycle by index, so a given line keeps its colour between renders of the same
           // vector.
-          g.DrawLine( new Pen( colors[ i % colors.GetLength( 0)]),
-                      (int)l.x1 - x, (int)l.y1 - y, (int)l.x2 - x, (int)l.y2 - y);
+          using( Pen pen = new Pen( colors[ i % colors.GetLength( 0)]))
+            g.DrawLine( pen, (int)l.x1 - x, (int)l.y1 - y, (int)l.x2 - x, (int)l.y2 - y);
         }
       }
     }
@@ -75,20 +75,20 @@ namespace SELTANIA.Vision.Recognition
       int height = (int)2000;
 			
       // The canvas is a fixed 2000x2000; anything beyond that is clipped.
-      Bitmap img = new Bitmap( width, height, PixelFormat.Format24bppRgb);
-      Graphics g2 = Graphics.FromImage( img);
+      using( Bitmap img = new Bitmap( width, height, PixelFormat.Format24bppRgb))
+      {
+        using( Graphics g2 = Graphics.FromImage( img))
+        {
+          g2.FillRectangle ( Brushes.White, 0, 0, width, height);
+          if( backImage != null)
+            g2.DrawImage( backImage, 0, 0);
 
-      g2.FillRectangle ( new SolidBrush( Color.White), 0, 0, width, height);
-      if( backImage != null)
-        g2.DrawImage( backImage, 0, 0);
-			
-      render( g2, pLines, x, y);
-
-      // The Graphics is disposed before saving so the drawing is complete when the bitmap is
-      // written.
-      g2.Dispose();
-      g2 = null;
-      img.Save( file, ImageFormat.Png);
+          render( g2, pLines, x, y);
+        }
+        // The Graphics is disposed before saving so the drawing is complete when the bitmap is
+        // written.
+        img.Save( file, ImageFormat.Png);
+      }
     }
 
     public void exportToJPG( String file, SELTANIA.Vision.Util.Vector pLines, Bitmap backImage, double px, double py)
@@ -97,14 +97,17 @@ namespace SELTANIA.Vision.Recognition
         pLines = lines;
       int x = (int)px;
       int y = (int)py;
-      Bitmap img = new Bitmap( 2000, 2000, PixelFormat.Format24bppRgb);
-      Graphics g2 = Graphics.FromImage( img);
-      g2.FillRectangle ( new SolidBrush( Color.White), 0, 0, 2000, 2000);
-      if( backImage != null)
-        g2.DrawImage( backImage, 0, 0);
-      render( g2, pLines, x, y);
-      g2.Dispose();
-      img.Save( file, ImageFormat.Jpeg);
+      using( Bitmap img = new Bitmap( 2000, 2000, PixelFormat.Format24bppRgb))
+      {
+        using( Graphics g2 = Graphics.FromImage( img))
+        {
+          g2.FillRectangle ( Brushes.White, 0, 0, 2000, 2000);
+          if( backImage != null)
+            g2.DrawImage( backImage, 0, 0);
+          render( g2, pLines, x, y);
+        }
+        img.Save( file, ImageFormat.Jpeg);
+      }
     } // exportToJPG
   }
 }
@@ -490,9 +493,9 @@ namespace SELTANIA.Vision.Util
       {
         for( int x = 0; x < width; x++) 
         {
-          // The pixel value is used directly as a table index, so this expects single-channel
-          // values from 0 to 255.
-          image.setPixel( y, x, lut[ image.getPixel( y, x)]);
+          // As in stretch, the table is applied to red, green and blue separately.
+          int pixel = image.getPixel( y, x);
+          image.setPixel( y, x, (lut[ (pixel >> 16) & 0xff] << 16) + (lut[ (pixel >> 8) & 0xff] << 8) + lut[ pixel & 0xff]);
         } //x
       } //y
     } //equalize
@@ -541,8 +544,8 @@ namespace SELTANIA.Vision.Util
       for( int i = 0; i < pLines.size(); i++)
       {
         SELTANIA.Vision.Recognition.Line l = (SELTANIA.Vision.Recognition.Line)pLines.elementAt( i);
-        g2.DrawLine( new Pen( colors[ i % colors.GetLength( 0)]),
-                     (int)l.x1, (int)l.y1, (int)l.x2, (int)l.y2);
+        using( Pen pen = new Pen( colors[ i % colors.GetLength( 0)]))
+          g2.DrawLine( pen, (int)l.x1, (int)l.y1, (int)l.x2, (int)l.y2);
       }
     }
 
@@ -555,8 +558,8 @@ namespace SELTANIA.Vision.Util
       // The colour advances before drawing, so the first line or point uses index 1, not Red.
       lastColor++;
       lastColor %= colors.GetLength( 0);
-      g2.DrawLine( new Pen( colors[ lastColor]),
-                   (int)l.x1, (int)l.y1, (int)l.x2, (int)l.y2);
+      using( Pen pen = new Pen( colors[ lastColor]))
+        g2.DrawLine( pen, (int)l.x1, (int)l.y1, (int)l.x2, (int)l.y2);
     }
 
     public void exportPoint( SELTANIA.Vision.Recognition.RPoint p)
@@ -564,8 +567,8 @@ namespace SELTANIA.Vision.Util
       lastColor++;
       lastColor %= colors.GetLength( 0);
       // A zero-length line draws the single point.
-      g2.DrawLine( new Pen( colors[ lastColor]),
-                   (int)p.x, (int)p.y, (int)p.x, (int)p.y);
+      using( Pen pen = new Pen( colors[ lastColor]))
+        g2.DrawLine( pen, (int)p.x, (int)p.y, (int)p.x, (int)p.y);
     }
 
     /// <summary>
@@ -594,13 +597,11 @@ namespace SELTANIA.Vision.Util
   {
     public static double toRadians( double d)
     {
-      // Uses 3.1415 rather than Math.PI, so results are slightly off; toDegrees uses the same
-      // constant, so converting there and back returns the input.
-      return 3.1415/180*d;
+      return Math.PI/180*d;
     }
     public static double toDegrees( double r)
     {
-      return r/(3.1415/180);
+      return r/(Math.PI/180);
     }
   }
 }
