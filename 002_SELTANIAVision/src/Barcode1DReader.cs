@@ -180,6 +180,7 @@ namespace SELTANIA.Vision
                 }
 
                 BarcodeData bd = null;
+                int firstFound = codes.size();
                 // Each enabled parser runs independently, so one candidate can produce several
                 // results of different types.
                 if ((symbologies & CODE128) > 0)
@@ -230,8 +231,10 @@ namespace SELTANIA.Vision
                     if (bd != null) codes.addElement(bd);
                 }
 
-                if (bd != null)
+                // Every result of this candidate gets its corner.
+                for (int f = firstFound; f < codes.size(); f++)
                 {
+                    bd = (BarcodeData)codes.elementAt(f);
                     bd.x = (int)candidate.corner1.x;
                     bd.y = (int)candidate.corner1.y;
                 }

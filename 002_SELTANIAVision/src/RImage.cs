@@ -32,22 +32,22 @@ namespace SELTANIA.Vision
             height = im.Height;
             bmp = new int[width, height];
             Rectangle rect = new Rectangle(0, 0, width, height);
-            // Reads the locked buffer directly; assumes 3 bytes per pixel unless the format is
-            // 32bpp ARGB, with blue at the lowest byte of each pixel.
-            BitmapData data = im.LockBits(rect, ImageLockMode.ReadOnly, im.PixelFormat);
+            // Reads the locked buffer directly: 3 bytes per pixel, as every format but 32bpp ARGB
+            // is locked as 24bpp RGB, with blue at the lowest byte of each pixel.
+            BitmapData data = im.LockBits(rect, ImageLockMode.ReadOnly, im.PixelFormat == PixelFormat.Format32bppArgb ? im.PixelFormat : PixelFormat.Format24bppRgb);
             int bytesPerPixel = 3;
             if (im.PixelFormat == PixelFormat.Format32bppArgb)
                 bytesPerPixel = 4;
-            for (int x = 0; x < width - 1; x++)
+            for (int x = 0; x < width; x++)
             {
-                for (int y = 0; y < height - 1; y++)
+                for (int y = 0; y < height; y++)
                 {
                     int offset = data.Stride * y + x * bytesPerPixel;
-                    // Reads four bytes and keeps only the low one, so each channel is the single
-                    // byte at that offset; for offset 12, red comes from byte 14.
-                    int red = Marshal.ReadInt32(data.Scan0, offset + 2) & 255;
-                    int green = Marshal.ReadInt32(data.Scan0, offset + 1) & 255;
-                    int blue = Marshal.ReadInt32(data.Scan0, offset) & 255;
+                    // Each channel is the single byte at that offset, so the last pixel reads
+                    // nothing past the buffer; for offset 12, red comes from byte 14.
+                    int red = Marshal.ReadByte(data.Scan0, offset + 2) & 255;
+                    int green = Marshal.ReadByte(data.Scan0, offset + 1) & 255;
+                    int blue = Marshal.ReadByte(data.Scan0, offset) & 255;
                     // Example: red 200, green 100, blue 50 packs to 200*65536 + 100*256 + 50 =
                     // 13132850.
                     bmp[x, y] = (red << 16) + (green << 8) + blue;
@@ -90,8 +90,9 @@ namespace SELTANIA.Vision
         {
             Bitmap copy = new Bitmap(width, height, PixelFormat.Format24bppRgb);
             Graphics g = Graphics.FromImage(copy);
-            g.FillRectangle(new SolidBrush(Color.White), new Rectangle(0, 0, width, height));
-            g.DrawImage(image, 0, 0);
+            using (SolidBrush white = new SolidBrush(Color.White))
+                g.FillRectangle(white, new Rectangle(0, 0, width, height));
+            g.DrawImage(image, 0, 0, width, height);
             g.Dispose();
             g = null;
             return new RImage(copy);

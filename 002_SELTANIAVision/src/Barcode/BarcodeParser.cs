@@ -185,7 +185,7 @@ namespace SELTANIA.Vision.Barcode
         }
 
         /// <summary>
-        /// Learns widths once per pointer reset, from the start pattern, or from the end pattern
+        /// Learns widths once per pointer reset, once they agree, from the start pattern, or from the end pattern
         /// when several start patterns exist. Returns false when a module size seen twice differs
         /// by more than 50%.
         /// </summary>
@@ -193,7 +193,6 @@ namespace SELTANIA.Vision.Barcode
         {
             if (this.initializedPatterns)
                 return true;
-            this.initializedPatterns = true;
             //Check start pattern
             String pattern = "";
             double[] bars = null;
@@ -235,6 +234,8 @@ namespace SELTANIA.Vision.Barcode
             }
 
             completePattern();
+            // Only a learned set counts as done, so after a false return the next call fails too.
+            this.initializedPatterns = true;
 
             return true;
         }

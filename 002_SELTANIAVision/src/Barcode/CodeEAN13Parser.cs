@@ -128,6 +128,7 @@ namespace SELTANIA.Vision.Barcode
             if (!parsed)
             {
                 reverseBarcode();
+                code = "";
                 parsed = parse13();
             }
             
@@ -172,9 +173,12 @@ namespace SELTANIA.Vision.Barcode
                 addToCode(setEANLeftA[index][0]);
             }
 
-            // getPatternIndex returning -1 would put "-1" at the front of the code; this is not
-            // checked here.
             int CodeIndex = getPatternIndex(setEANCode, paritySide);
+            if (CodeIndex == -1)
+            {
+                addDebug("Parity not recognized: " + paritySide);
+                return false;
+            }
             code = "" + CodeIndex + code;
             
             pattern = getPattern(5, true, CENTER);
@@ -197,12 +201,15 @@ namespace SELTANIA.Vision.Barcode
 
                 string c = setEANRight[index][0];
                 // The check digit is compared to a checksum over the twelve digits read so far. A
-                // mismatch is only logged and does not fail the parse.
+                // mismatch fails the parse.
                 if (i == 5)
                 {
                     string checksum_ = UPCEANCheck(code);
                     if (!c.Equals(checksum_))
+                    {
                         addDebug("Checksum does not match: " + c + " <> " + checksum_);
+                        return false;
+                    }
 
                 }
                 addToCode(c);

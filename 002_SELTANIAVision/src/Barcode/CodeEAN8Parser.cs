@@ -28,6 +28,7 @@ namespace SELTANIA.Vision.Barcode
             if (!parsed)
             {
                 reverseBarcode();
+                code = "";
                 parsed = parse8();
             }
 
@@ -77,12 +78,16 @@ namespace SELTANIA.Vision.Barcode
 
                 string c = setEANRight[index][0];
 
-                // The last digit is checked against the seven digits before it. A mismatch is only
-                // logged.
+                // The last digit is checked against the seven digits before it. A mismatch fails
+                // the parse.
                 if (i == 3)
                 {
                     string checksum_ = UPCEANCheck(code);
-                    if (!c.Equals(checksum_)) addDebug("Checksum does not match: " + c + " <> " + checksum_);
+                    if (!c.Equals(checksum_))
+                    {
+                        addDebug("Checksum does not match: " + c + " <> " + checksum_);
+                        return false;
+                    }
                 }
 
                 addToCode(c);

@@ -88,6 +88,7 @@ namespace SELTANIA.Vision.Barcode
             if (!parsed)
             {
                 reverseBarcode();
+                code = "";
                 parsed = parseUPCE();
             }
             return parsed;
@@ -126,9 +127,10 @@ namespace SELTANIA.Vision.Barcode
                 addToCode(setEANLeftA[index][0]);
             }
 
-            // The position found in either parity table becomes the check digit. Which number
-            // system matched is not kept.
+            // The position found in either parity table becomes the check digit. A match in the
+            // system 1 table puts the number system digit 1 in front.
             int p = getPatternIndex(UPCESystem0, parity);
+            string system = p == -1 ? "1" : "";
             if (p == -1)
                 p = getPatternIndex(UPCESystem1, parity);
 
@@ -160,14 +162,17 @@ namespace SELTANIA.Vision.Barcode
             // The check digit here comes from parity, not from bars, and is compared with a
             // checksum computed over the expanded digits.
             String c = "" + p;
-            String checksum_ = UPCEANCheck(tmpCode);
+            String checksum_ = UPCEANCheck(system + tmpCode);
             
             if (!checksum_.Equals(c))
+            {
                 addDebug("Checksum does not match: " + checksum_ + " <> " + c);
+                return false;
+            }
             
             // The returned code is the expanded form plus the check digit, not the six digits that
             // were read.
-            code = tmpCode + c;
+            code = system + tmpCode + c;
             return true;
         }
 

@@ -70,6 +70,7 @@ namespace SELTANIA.Vision.Barcode
             if (!parsed)
             {
                 reverseBarcode();
+                code = "";
                 parsed = parseUPCA();
             }
             return parsed;
@@ -117,12 +118,16 @@ namespace SELTANIA.Vision.Barcode
 
                 string c = setUPCARight[index][0];
                 
-                // The last digit is compared to the checksum of the first eleven. A mismatch is
-                // only logged and the parse still succeeds.
+                // The last digit is compared to the checksum of the first eleven. A mismatch fails
+                // the parse.
                 if (i == 5)
                 {
                     string checksum_ = UPCEANCheck(code);
-                    if (!c.Equals(checksum_))  addDebug("Checksum does not match: " + c + " <> " + checksum_);
+                    if (!c.Equals(checksum_))
+                    {
+                        addDebug("Checksum does not match: " + c + " <> " + checksum_);
+                        return false;
+                    }
                 }
 
                 addToCode(c);

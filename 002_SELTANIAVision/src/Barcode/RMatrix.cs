@@ -121,9 +121,19 @@ namespace SELTANIA.Vision.Barcode
                 double pivot = a[l, l];
                 if (pivot == 0) //zero
                 {
-                    // There is no row swapping. A zero on the diagonal stops elimination, and the
-                    // right half returned is then not a true inverse.
-                    break;
+                    // A zero on the diagonal is swapped with the next row below that has a
+                    // non-zero entry in column l; with none the matrix is singular and elimination
+                    // stops.
+                    int r = l + 1;
+                    while (r <= n && a[r, l] == 0) r++;
+                    if (r > n) break;
+                    for (int j = 1; j <= cols; j++)
+                    {
+                        double t = a[l, j];
+                        a[l, j] = a[r, j];
+                        a[r, j] = t;
+                    }
+                    pivot = a[l, l];
                 }
 
                 for (int j = 1; j <= cols; j++)

@@ -16,8 +16,9 @@ namespace SELTANIA.Vision.Recognition
             image = im;
             if(initVisited)
                 image.initializeVisited();
-            // The start point is returned first even if it is not foreground, and it is not marked
-            // visited here.
+            // The start point is returned first even if it is not foreground; it is marked visited
+            // so that no neighbour queues it again.
+            image.setVisited(p);
             pendingPoints.addElement(p);
         }
 

@@ -184,11 +184,16 @@ namespace SELTANIA.Vision.Recognition
                 return true;
             }
 
+            // The same direction on either side of the 0/360 seam, such as 359 and 1.
+            if (Math.Abs(Math.Abs(a1 - a2) - 360) < diff)
+            {
+                return true;
+            }
+
             double aa;
 
             aa = a1 + 180;
-            // Wraps into 0..360. Values just past 360 are not compared against values near 0, so
-            // 359 and 1 only match through the 180 degree shift.
+            // Wraps into 0..360.
             if (aa > 360) aa -= 360;
 
             if (Math.Abs(aa - a2) < diff)

@@ -153,21 +153,21 @@ namespace SELTANIA.Vision.Recognition
                 point = lw.getNextPoint();
             }
 
-            // Always writes the scan line image to a fixed path, whatever the debug setting.
-            deb.export(@"c:\a\scanline.png");
+            // Written into the working directory in debug mode only, as the reader's other images.
+            if (SystemProperties.getDebug()) deb.export("scanline.png");
 
             resultColor.addElement(new RInteger(lastColor));
             result.addElement(new RInteger(pixels));
 
             // Delete background bar if it's last bar
-            if (Convert.ToInt32(resultColor.elementAt(resultColor.size() - 1)) == RImage.BACKGROUND)
+            if (((RInteger)resultColor.elementAt(resultColor.size() - 1)).intValue() == RImage.BACKGROUND)
             {
                 result.RemoveAt(resultColor.size() - 1);
                 resultColor.RemoveAt(resultColor.size() - 1);
             }
 
             // Delete background bar if it's first bar
-            if (Convert.ToInt32(resultColor.elementAt(0)) == RImage.BACKGROUND)
+            if (resultColor.size() > 0 && ((RInteger)resultColor.elementAt(0)).intValue() == RImage.BACKGROUND)
             {
                 result.RemoveAt(0);
                 resultColor.RemoveAt(0);
@@ -176,10 +176,10 @@ namespace SELTANIA.Vision.Recognition
             // Convert to integer int
             double[] ww = new double[result.size()];
             for (int i = 0; i < result.size(); i++)
-                ww[i] = Convert.ToInt32(result.elementAt(i));
+                ww[i] = ((RInteger)result.elementAt(i)).intValue();
 
-            // Calc barcode minor pixel
-            double minor = ww[0];
+            // Calc barcode minor pixel; a line of background alone gives no widths
+            double minor = double.MaxValue;
             for (int i = 0; i < ww.GetLength(0); i++)
                 if (ww[i] < minor) minor = ww[i];
 
@@ -263,13 +263,14 @@ namespace SELTANIA.Vision.Recognition
         {
             Vector newPoints = new Vector();
             bool[,] visited = new bool[image.getWidth(), image.getHeight()];
+            visited[(int)startingPoint.x, (int)startingPoint.y] = true;
             int counter = 1;
             RPoint p = startingPoint;
 
             while (p != null)
             {
                 // search in left side
-                if (p.x > 1)
+                if (p.x > 0)
                 {
                     RPoint testingPoint1 = new RPoint(p.x - 1, p.y);
 
@@ -297,7 +298,7 @@ namespace SELTANIA.Vision.Recognition
                 }
 
                 // search in top side
-                if (p.y > 1)
+                if (p.y > 0)
                 {
                     RPoint testingPoint3 = new RPoint(p.x, p.y - 1);
 
@@ -351,7 +352,7 @@ namespace SELTANIA.Vision.Recognition
 
             while (p != null)
             {
-                if (p.x > 1)
+                if (p.x > 0)
                 {
                     RPoint testingPoint1 = new RPoint(p.x - 1, p.y);
 
@@ -379,7 +380,7 @@ namespace SELTANIA.Vision.Recognition
                 }
 
                 // search in top side
-                if (p.y > 1)
+                if (p.y > 0)
                 {
                     RPoint testingPoint3 = new RPoint(p.x, p.y - 1);
 

@@ -127,9 +127,7 @@ namespace SELTANIA.Vision.Recognition
                 return null;
             }
 
-            // Taking the absolute value forces y to be non-negative. The result only holds for
-            // intersections with y >= 0.
-            double y = Math.Abs(((line.a * c) - (a * line.c)) / d);
+            double y = -((line.a * c) - (a * line.c)) / d;
             double x = 0;
 
             // When a is 0, x is solved from the other line. If both a values were 0, d would

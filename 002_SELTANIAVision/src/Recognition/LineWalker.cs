@@ -53,9 +53,9 @@ namespace SELTANIA.Vision.Recognition
         // Public methods
         public RPoint getNextPoint()
         {
-            // Stops only when both pointers have passed the extent. Because of the strict
-            // comparison, the walk can go one step past the end point.
-            if (Math.Abs(pointerY) > Math.Abs(h) && Math.Abs(pointerX) > Math.Abs(w)) return null;
+            // Stops once both pointers have reached the extent, or an axis has no extent, so the
+            // last point is the end point.
+            if ((Math.Abs(pointerY) >= Math.Abs(h) || h == 0) && (Math.Abs(pointerX) >= Math.Abs(w) || w == 0)) return null;
 
             pointerY += stepY;
             pointerX += stepX;

@@ -48,7 +48,8 @@ namespace SELTANIA.Vision.Recognition
                 Object o = pLines.elementAt (i);
                 if (o != null) {
                     Line l = (Line)pLines.elementAt (i);
-                    g.DrawLine (new Pen (colors [i % colors.GetLength (0)]), (int)l.x1 - x, (int)l.y1 - y, (int)l.x2 - x, (int)l.y2 - y);
+                    using (Pen pen = new Pen (colors [i % colors.GetLength (0)]))
+                        g.DrawLine (pen, (int)l.x1 - x, (int)l.y1 - y, (int)l.x2 - x, (int)l.y2 - y);
                 }					
             }
         }
@@ -72,14 +73,15 @@ namespace SELTANIA.Vision.Recognition
             if (pLines == null) pLines = lines;
             int width=2000;
             int height=2000;
-            Bitmap img = new Bitmap (width, height, PixelFormat.Format24bppRgb);
-            g = Graphics.FromImage (img);
-            g.FillRectangle (new SolidBrush(Color.White), 0, 0, width, height);
-            if (backImage != null) g.DrawImage (backImage, 0, 0);
-            render (g, pLines, sx, sy);
-            g.Dispose ();
-            g = null;
-            img.Save (file, ImageFormat.Png);
+            using (Bitmap img = new Bitmap (width, height, PixelFormat.Format24bppRgb)) {
+                using (g = Graphics.FromImage (img)) {
+                    g.FillRectangle (Brushes.White, 0, 0, width, height);
+                    if (backImage != null) g.DrawImage (backImage, 0, 0);
+                    render (g, pLines, sx, sy);
+                }
+                g = null;
+                img.Save (file, ImageFormat.Png);
+            }
 	
         }
 

@@ -33,6 +33,7 @@ namespace SELTANIA.Vision.Util
                 counter++;
                 T = Told;
                 m1 = m2 = 0;
+                total = 0;
                 for (int i = 0; i < T; i++) {
                     m1 += histogram [i] * i;
                     total += histogram [i];

@@ -8,17 +8,17 @@ namespace SELTANIA.Vision.Util
     {
 
         /// <summary>
-        /// Degrees to radians by a fixed factor; toDegrees divides by the same one so the two
+        /// Degrees to radians by pi/180; toDegrees divides by the same factor so the two
         /// round-trip.
         /// </summary>
         public static double toRadians (double d)
         {
-            return d * 0.01745277777777778;		//2*M_PI = 360 deg
+            return d * (System.Math.PI / 180);		//2*M_PI = 360 deg
         }
 
         public static double toDegrees (double r)
         {
-            return r / 0.01745277777777778;
+            return r / (System.Math.PI / 180);
         }
     }
 }

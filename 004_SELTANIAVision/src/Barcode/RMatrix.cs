@@ -82,7 +82,7 @@ namespace SELTANIA.Vision.Barcode
 		}
 		/// <summary>
 		/// Gauss-Jordan inversion on a 1-based augmented array [A | I]; assumes a square matrix and
-		/// performs no row swapping.
+		/// swaps rows only for a zero pivot.
 		/// </summary>
 		public RMatrix invert()
 		{
@@ -113,10 +113,22 @@ namespace SELTANIA.Vision.Barcode
 			for (num3 = 1; num3 <= num5; num3++)
 			{
 				num = array[num3, num3];
-				// A zero pivot stops elimination early and the returned matrix is then not a true
-				// inverse.
+				// A zero pivot is swapped with the next row below that has a non-zero entry in its
+				// column; with none the matrix is singular and elimination stops early.
 				if (num == 0)
-					break;
+				{
+					num7 = num3 + 1;
+					while (num7 <= num5 && array[num7, num3] == 0) num7++;
+					if (num7 > num5)
+						break;
+					for (num4 = 1; num4 <= num6; num4++)
+					{
+						num2 = array[num3, num4];
+						array[num3, num4] = array[num7, num4];
+						array[num7, num4] = num2;
+					}
+					num = array[num3, num3];
+				}
 				for (num4 = 1; num4 <= num6; num4++)
 				{
 					array[num3, num4] = array[num3, num4] / num;
