@@ -48,17 +48,16 @@ namespace SELTANIA.Vision
             if (im.PixelFormat == PixelFormat.Format32bppArgb)
                 bytesPerPixel = 4;
             
-            // The last column and last row are not copied, so they keep the array default of 0,
-            // which equals BACKGROUND.
-            for (int row = 0; row < width-1; row++)
+            for (int row = 0; row < width; row++)
             {
-                for (int col = 0; col < height-1; col++)
+                for (int col = 0; col < height; col++)
                 {
                     // Each pixel is stored in memory as B, G, R, so red sits at offset +2.
-                    // ReadInt32 reads four bytes, and the mask keeps only the lowest one.
-                    int r = Marshal.ReadInt32(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel + 2) & 0xFF;
-                    int g = Marshal.ReadInt32(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel + 1) & 0xFF;
-                    int b = Marshal.ReadInt32(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel) & 0xFF;
+                    // ReadByte reads that single byte, so the last pixel reads nothing past the
+                    // buffer.
+                    int r = Marshal.ReadByte(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel + 2) & 0xFF;
+                    int g = Marshal.ReadByte(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel + 1) & 0xFF;
+                    int b = Marshal.ReadByte(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel) & 0xFF;
 
                     bmp[row, col] = (r << 16) + (g << 8) + b;
 
