@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Xunit;
@@ -73,8 +72,9 @@ namespace SELTANIA.Vision.Tests
 		}
 
 		// 5 901234 123457; the left half's parity for the leading 5 is ABBAAB.
-		private static double[] ean13(CodeEAN13Parser parser, string parity, char check)
+		private static double[] ean13(string parity, char check)
 		{
+			CodeEAN13Parser parser = new CodeEAN13Parser();
 			string[][] a = (string[][])table(parser, "setEANLeftA");
 			string[][] b = (string[][])table(parser, "setEANLeftB");
 			string[][] right = (string[][])table(parser, "setEANRight");
@@ -92,9 +92,9 @@ namespace SELTANIA.Vision.Tests
 		[Fact]
 		public void ean13IsReadOnlyWithAKnownParityAndItsCheckDigit()
 		{
-			Assert.Equal("5901234123457", parse(new CodeEAN13Parser(), ean13(new CodeEAN13Parser(), "ABBAAB", '7')));
-			Assert.Null(parse(new CodeEAN13Parser(), ean13(new CodeEAN13Parser(), "ABBBBB", '7')));
-			Assert.Null(parse(new CodeEAN13Parser(), ean13(new CodeEAN13Parser(), "ABBAAB", '8')));
+			Assert.Equal("5901234123457", parse(new CodeEAN13Parser(), ean13("ABBAAB", '7')));
+			Assert.Null(parse(new CodeEAN13Parser(), ean13("ABBBBB", '7')));
+			Assert.Null(parse(new CodeEAN13Parser(), ean13("ABBAAB", '8')));
 		}
 
 		[Fact]
