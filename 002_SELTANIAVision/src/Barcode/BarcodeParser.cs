@@ -185,9 +185,9 @@ namespace SELTANIA.Vision.Barcode
         }
 
         /// <summary>
-        /// Learns widths once per pointer reset, once they agree, from the start pattern, or from the end pattern
+        /// Learns widths once per pointer reset, from the start pattern, or from the end pattern
         /// when several start patterns exist. Returns false when a module size seen twice differs
-        /// by more than 50%.
+        /// by more than 50%, and then tries again on the next call.
         /// </summary>
         protected bool initializePatterns()
         {

@@ -247,9 +247,10 @@ namespace SELTANIA.Vision.Barcode
         }
 
         /// <summary>
-        /// Runs until it succeeds, then once until reset. It learns module widths from the start pattern when there is
+        /// Runs once until reset. It learns module widths from the start pattern when there is
         /// exactly one, otherwise from the end pattern at the tail of the widths. Returns false if
-        /// a repeated module width differs from the first one seen by more than 50%.
+        /// a repeated module width differs from the first one seen by more than 50%, and then
+        /// tries again on the next call.
         /// </summary>
         protected bool initializePatterns()
         {
