@@ -1,0 +1,20 @@
+namespace SELTANIA.Vision.Util
+{
+  public class RInteger
+  {
+    // ---------------------------------------------
+    // Basic
+    // ---------------------------------------------
+    private int ivalue = 0;
+
+    public RInteger( int i)
+    {
+      ivalue = i;
+    }
+
+    public int intValue()
+    {
+      return ivalue;
+    }
+  }
+}
