@@ -67,7 +67,7 @@ namespace SELTANIA.Vision.Barcode
 		{
 			RMatrix m = new RMatrix(rows, columns);
 			// Mismatched sizes return an all-zero matrix of this size rather than failing.
-			if (rows != m2.rows || !(columns == m2.columns))
+			if (rows != m2.rows || columns != m2.columns)
 			{
 				return m;
 			}
@@ -86,73 +86,73 @@ namespace SELTANIA.Vision.Barcode
 		/// </summary>
 		public RMatrix invert()
 		{
-			double num;
-			double num2;
-			int num3;
-			int num4;
-			int num7;
-			int num5 = rows;
+			double pivot;
+			double value;
+			int i;
+			int j;
+			int k;
+			int n = rows;
 			// Row and column 0 are unused padding so the loops can run from 1 to n.
-			double[,] array = new double[num5 + 1, 2 * num5 + 2];
-			for (num3 = 0; num3 < rows; num3++)
+			double[,] augmented = new double[n + 1, 2 * n + 2];
+			for (i = 0; i < rows; i++)
 			{
-				for (num4 = 0; num4 < columns; num4++)
+				for (j = 0; j < columns; j++)
 				{
-					array[num3 + 1, num4 + 1] = data[num3, num4];
+					augmented[i + 1, j + 1] = data[i, j];
 				}
 			}
-			int num6 = 2 * num5;
-			for (num3 = 1; num3 <= num5; num3++)
+			int cols = 2 * n;
+			for (i = 1; i <= n; i++)
 			{
-				for (num4 = 1; num4 <= num5; num4++)
+				for (j = 1; j <= n; j++)
 				{
-					array[num3, num4 + num5] = 0;
+					augmented[i, j + n] = 0;
 				}
-				array[num3, num3 + num5] = 1;
+				augmented[i, i + n] = 1;
 			}
-			for (num3 = 1; num3 <= num5; num3++)
+			for (i = 1; i <= n; i++)
 			{
-				num = array[num3, num3];
+				pivot = augmented[i, i];
 				// A zero pivot is swapped with the next row below that has a non-zero entry in its
 				// column; with none the matrix is singular and elimination stops early.
-				if (num == 0)
+				if (pivot == 0)
 				{
-					num7 = num3 + 1;
-					while (num7 <= num5 && array[num7, num3] == 0) num7++;
-					if (num7 > num5)
+					k = i + 1;
+					while (k <= n && augmented[k, i] == 0) k++;
+					if (k > n)
 						break;
-					for (num4 = 1; num4 <= num6; num4++)
+					for (j = 1; j <= cols; j++)
 					{
-						num2 = array[num3, num4];
-						array[num3, num4] = array[num7, num4];
-						array[num7, num4] = num2;
+						value = augmented[i, j];
+						augmented[i, j] = augmented[k, j];
+						augmented[k, j] = value;
 					}
-					num = array[num3, num3];
+					pivot = augmented[i, i];
 				}
-				for (num4 = 1; num4 <= num6; num4++)
+				for (j = 1; j <= cols; j++)
 				{
-					array[num3, num4] = array[num3, num4] / num;
+					augmented[i, j] = augmented[i, j] / pivot;
 				}
-				for (num7 = 1; num7 <= num5; num7++)
+				for (k = 1; k <= n; k++)
 				{
-					if (num7 - num3 != 0)
+					if (k - i != 0)
 					{
-						num2 = array[num7, num3];
-						for (num4 = 1; num4 <= num6; num4++)
+						value = augmented[k, i];
+						for (j = 1; j <= cols; j++)
 						{
-							array[num7, num4] = array[num7, num4] - num2 * array[num3, num4];
+							augmented[k, j] = augmented[k, j] - value * augmented[i, j];
 						}
 					}
 				}
 			}
 			RMatrix matrix = new RMatrix(rows, columns);
-			for (num3 = 0; num3 < rows; num3++)
+			for (i = 0; i < rows; i++)
 			{
-				for (num4 = 0; num4 < columns; num4++)
+				for (j = 0; j < columns; j++)
 				{
-					// The right half of the augmented array holds the inverse once every pivot has
+					// The right half of the augmented augmented holds the inverse once every pivot has
 					// been reduced to 1.
-					matrix.data[num3, num4] = array[num3 + 1, num4 + 1 + num5];
+					matrix.data[i, j] = augmented[i + 1, j + 1 + n];
 				}
 			}
 			return matrix;
@@ -183,8 +183,7 @@ namespace SELTANIA.Vision.Barcode
 		/// </summary>
 		public RMatrix mult(RMatrix m2)
 		{
-			RMatrix thisMatrix = this;
-			RMatrix m = new RMatrix(thisMatrix.rows, m2.columns);
+			RMatrix m = new RMatrix(rows, m2.columns);
 			for (int i = 0; i < rows; i++)
 			{
 				for (int j = 0; j < m2.columns; j++)

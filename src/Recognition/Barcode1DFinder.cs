@@ -42,99 +42,99 @@ namespace SELTANIA.Vision.Recognition
 			// so the loop ends.
 			rimage = im;
 			Vector objects = image.getObjects();
-			Vector vector = new Vector();
+			Vector barcodes = new Vector();
 			while (objects.size() > 0)
 			{
-				Vector vector2 = getParallelObjectsSet(objects, null, pdf417Mode);
-				if (vector2.size() > 0)
+				Vector parallelObjects = getParallelObjectsSet(objects, null, pdf417Mode);
+				if (parallelObjects.size() > 0)
 				{
-					Vector vector3 = sortParallelAlignedObjects(vector2);
-					calculateDistances(vector3);
+					Vector alignedObjects = sortParallelAlignedObjects(parallelObjects);
+					calculateDistances(alignedObjects);
 					// Candidate sets need more than minbars objects, and each group later needs at
 					// least minbars.
-					if (vector3.size() > minbars)
+					if (alignedObjects.size() > minbars)
 					{
-						Vector vector4 = getGroupsOfObjects(vector3);
-						for (int i = 0; i < vector4.size(); i++)
-							vector.addElement(new Barcode1DObject((Vector) vector4.elementAt(i)));
+						Vector groupsOfObjects = getGroupsOfObjects(alignedObjects);
+						for (int i = 0; i < groupsOfObjects.size(); i++)
+							barcodes.addElement(new Barcode1DObject((Vector) groupsOfObjects.elementAt(i)));
 					}
 				}
 			}
-			return vector;
+			return barcodes;
 		}
 		private Vector sortParallelAlignedObjects(Vector objectOs)
 		{
 			Line pA = ((ImageObject) objectOs.elementAt(0)).getPA();
-			Line line = new Line(0.0,0.0,1.0,0.0);
-			Line line2 = new Line(0.0,0.0,0.0,1.0);
+			Line xAxis = new Line(0.0,0.0,1.0,0.0);
+			Line yAxis = new Line(0.0,0.0,0.0,1.0);
 			Line perp = pA.getPerp();
-			Line line3 = line;
+			Line referenceAxis = xAxis;
 			double angle = perp.getAngle();
 			// Near-horizontal perpendiculars would run almost parallel to the x axis reference, so
 			// the y axis reference is used instead to get a usable intersection.
 			if (System.Math.Abs(angle % 360.0) < 25.0)
-				line3 = line2;
+				referenceAxis = yAxis;
 			if (System.Math.Abs(angle % 360.0) > 335.0)
-				line3 = line2;
+				referenceAxis = yAxis;
 			if (System.Math.Abs(angle % 360.0) < 205.0 && System.Math.Abs(angle % 360.0) > 155.0)
-				line3 = line2;
-			Vector vector = new Vector();
-			Vector vector2 = new Vector();
-			RPoint intersect = line3.getIntersect(perp);
+				referenceAxis = yAxis;
+			Vector distances = new Vector();
+			Vector sortedObjects = new Vector();
+			RPoint intersect = referenceAxis.getIntersect(perp);
 			
 			for (int i = 0; i < objectOs.size(); i++)
 			{
 				ImageObject imageObject = (ImageObject) objectOs.elementAt(i);
 				Line pA2 = imageObject.getPA();
 				double distance = pA2.getDistance(intersect);
-				int num = vector.size();
+				int insertAt = distances.size();
 				// Insertion sort by distance from the reference point, keeping objects and
 				// distances at the same index.
-				for (int j = 0; j < vector.size(); j++)
+				for (int j = 0; j < distances.size(); j++)
 				{
-					if (((RDouble) vector.elementAt(j)).doubleValue() > distance)
+					if (((RDouble) distances.elementAt(j)).doubleValue() > distance)
 					{
-						num = j;
+						insertAt = j;
 						break;
 					}
 				}
-				vector.addElement(num, new RDouble(distance));
-				vector2.addElement(num, imageObject);
+				distances.addElement(insertAt, new RDouble(distance));
+				sortedObjects.addElement(insertAt, imageObject);
 			}
-			int num2 = vector.size() - 1;
+			int index = distances.size() - 1;
 			// Average bar width (area over length) from the first sorted object; half of it, at
 			// least 1.5, is the minimum gap between distinct bars.
-			double num3 = ((ImageObject) vector2.elementAt(0)).getArea() / ((ImageObject) vector2.elementAt(0)).getLength();
-			double num4 = num3 * 0.5;
-			if (num4 < 1.5)
-				num4 = 1.5;
+			double meanWidth = ((ImageObject) sortedObjects.elementAt(0)).getArea() / ((ImageObject) sortedObjects.elementAt(0)).getLength();
+			double minDistance = meanWidth * 0.5;
+			if (minDistance < 1.5)
+				minDistance = 1.5;
 			if (supportBrokenBars)
 			{
 				// Bars closer than that gap are treated as pieces of one broken bar, keeping only
 				// the longer piece.
-				while (num2 > 0)
+				while (index > 0)
 				{
-					double num5 = ((RDouble) vector.elementAt(num2 - 1)).doubleValue();
-					double num6 = ((RDouble) vector.elementAt(num2)).doubleValue();
-					if (num6 - num5 < num4)
+					double previousDistance = ((RDouble) distances.elementAt(index - 1)).doubleValue();
+					double currentDistance = ((RDouble) distances.elementAt(index)).doubleValue();
+					if (currentDistance - previousDistance < minDistance)
 					{
-						ImageObject imageObject2 = (ImageObject) vector2.elementAt(num2 - 1);
-						ImageObject imageObject3 = (ImageObject) vector2.elementAt(num2);
-						if (imageObject3.getLength() > imageObject2.getLength())
+						ImageObject previousObject = (ImageObject) sortedObjects.elementAt(index - 1);
+						ImageObject currentObject = (ImageObject) sortedObjects.elementAt(index);
+						if (currentObject.getLength() > previousObject.getLength())
 						{
-							vector.RemoveAt(num2 - 1);
-							vector2.RemoveAt(num2 - 1);
+							distances.RemoveAt(index - 1);
+							sortedObjects.RemoveAt(index - 1);
 						}
 						else
 						{
-							vector.RemoveAt(num2);
-							vector2.RemoveAt(num2);
+							distances.RemoveAt(index);
+							sortedObjects.RemoveAt(index);
 						}
 					}
-					num2--;
+					index--;
 				}
 			}
-			return vector2;
+			return sortedObjects;
 		}
 		/// <summary>
 		/// Angles are compared ignoring direction, so 10 and 192 match within a difference of 5.
@@ -146,95 +146,95 @@ namespace SELTANIA.Vision.Recognition
 			// The same direction on either side of the 0/360 seam, such as 268 and -88.
 			if (System.Math.Abs(System.Math.Abs(a1 - a2) - 360.0) < diff)
 				return true;
-			double num = a1 + 180.0;
-			if (num > 360.0)
-				num -= 360.0;
-			if (System.Math.Abs(num - a2) < diff)
+			double a1Opposite = a1 + 180.0;
+			if (a1Opposite > 360.0)
+				a1Opposite -= 360.0;
+			if (System.Math.Abs(a1Opposite - a2) < diff)
 				return true;
-			double num2 = a2 + 180.0;
-			if (num2 > 360.0)
-				num2 -= 360.0;
-			if (System.Math.Abs(a1 - num2) < diff)
+			double a2Opposite = a2 + 180.0;
+			if (a2Opposite > 360.0)
+				a2Opposite -= 360.0;
+			if (System.Math.Abs(a1 - a2Opposite) < diff)
 				return true;
 			return false;
 		}
 		private Vector getParallelObjectsSet(Vector objectOs, ImageObject startObject, bool pdf417Mode)
 		{
-			Vector vector = new Vector();
-			Vector vector2 = new Vector();
-			ImageObject imageObject = (ImageObject) objectOs.elementAt(0);
+			Vector parallelObjects = new Vector();
+			Vector matchedIndices = new Vector();
+			ImageObject baseObject = (ImageObject) objectOs.elementAt(0);
 			// Drops leading objects outside the length limits; returns empty if none remain.
-			while (imageObject.getLength() < minBarLength || imageObject.getLength() > maxBarLength)
+			while (baseObject.getLength() < minBarLength || baseObject.getLength() > maxBarLength)
 			{
 				objectOs.RemoveAt(0);
 				if (objectOs.size() == 0)
 				{
-					return vector;
+					return parallelObjects;
 				}
-				imageObject = (ImageObject) objectOs.elementAt(0);
+				baseObject = (ImageObject) objectOs.elementAt(0);
 			}
 			if (startObject != null)
-				imageObject = startObject;
-			ImageObject imageObject2 = imageObject;
-			vector.addElement(imageObject);
-			vector2.addElement(new RInteger(0));
-			int num = (int) imageObject.getLength();
-			bool flag = true;
-			bool flag2 = true;
+				baseObject = startObject;
+			ImageObject lastObject = baseObject;
+			parallelObjects.addElement(baseObject);
+			matchedIndices.addElement(new RInteger(0));
+			int baseLength = (int) baseObject.getLength();
+			bool grown = true;
+			bool firstPass = true;
 			// Grows the set until a pass adds nothing; the first pass skips index 0, which is the
 			// seed itself.
-			while (flag)
+			while (grown)
 			{
-				flag = false;
-				int num2 = 1;
-				if (!(flag2))
-					num2 = 0;
-				for (int i = num2; i < objectOs.size(); i++)
+				grown = false;
+				int firstIndex = 1;
+				if (!firstPass)
+					firstIndex = 0;
+				for (int i = firstIndex; i < objectOs.size(); i++)
 				{
-					ImageObject imageObject3 = (ImageObject) objectOs.elementAt(i);
-					Line pA = imageObject3.getPA();
-					bool flag3 = false;
+					ImageObject testingObject = (ImageObject) objectOs.elementAt(i);
+					Line pA = testingObject.getPA();
+					bool isNear = false;
 					if (pdf417Mode)
-						flag3 = true;
+						isNear = true;
 					else
 					{
-						for (int j = 0; j < vector.size(); j++)
+						for (int j = 0; j < parallelObjects.size(); j++)
 						{
-							ImageObject imageObject4 = (ImageObject) vector.elementAt(j);
+							ImageObject member = (ImageObject) parallelObjects.elementAt(j);
 							// Outside pdf417 mode a candidate must lie within one seed length of
 							// some member's start point.
-							if (pA.getDistance(new RPoint(imageObject4.getPA().x1, imageObject4.getPA().y1)) < num)
+							if (pA.getDistance(new RPoint(member.getPA().x1, member.getPA().y1)) < baseLength)
 							{
-								flag3 = true;
+								isNear = true;
 								break;
 							}
 						}
 					}
-					if (flag3 && compareAngles(pA.getAngle(), imageObject.getPA().getAngle(), (double) angleDif))
+					if (isNear && compareAngles(pA.getAngle(), baseObject.getPA().getAngle(), angleDif))
 					{
 						// Length ratio taken as at least 1, so bars more than five times longer or
 						// shorter are rejected.
-						double num3 = imageObject.getLength() / imageObject3.getLength();
-						if (num3 < 1.0)
-							num3 = imageObject3.getLength() / imageObject.getLength();
-						if (num3 < 5.0 && imageObject3.getLength() > minBarLength && imageObject3.getLength() < maxBarLength && (imageObject2.isAligned(imageObject3) || imageObject.isAligned(imageObject3)))
+						double lengthRatio = baseObject.getLength() / testingObject.getLength();
+						if (lengthRatio < 1.0)
+							lengthRatio = testingObject.getLength() / baseObject.getLength();
+						if (lengthRatio < 5.0 && testingObject.getLength() > minBarLength && testingObject.getLength() < maxBarLength && (lastObject.isAligned(testingObject) || baseObject.isAligned(testingObject)))
 						{
-							vector.addElement(imageObject3);
-							vector2.addElement(new RInteger(i));
-							imageObject2 = imageObject3;
-							flag = true;
+							parallelObjects.addElement(testingObject);
+							matchedIndices.addElement(new RInteger(i));
+							lastObject = testingObject;
+							grown = true;
 						}
 					}
 				}
 				// Removes matched indices from the highest down so earlier indices stay valid.
-				for (int i = vector2.size() - 1; i >= 0; i--)
+				for (int i = matchedIndices.size() - 1; i >= 0; i--)
 				{
-					objectOs.RemoveAt(((RInteger) vector2.elementAt(i)).intValue());
+					objectOs.RemoveAt(((RInteger) matchedIndices.elementAt(i)).intValue());
 				}
-				vector2 = new Vector();
-				flag2 = false;
+				matchedIndices = new Vector();
+				firstPass = false;
 			}
-			return vector;
+			return parallelObjects;
 		}
 		private void addDebug(string s)
 		{
@@ -259,56 +259,56 @@ namespace SELTANIA.Vision.Recognition
 			// until a gap wider than quiteZoneMultiplier times that spacing, treated as a quiet
 			// zone.
 			int minDistanceLine = getMinDistanceLine(parallelObjects);
-			Vector vector = new Vector();
+			Vector groups = new Vector();
 			while (minDistanceLine != -1)
 			{
-				Vector vector2 = new Vector();
+				Vector group = new Vector();
 				double distanceToNextLine = ((ImageObject) parallelObjects.elementAt(minDistanceLine)).getPA().distanceToNextLine;
 				
-				for (int num2 = minDistanceLine - 1; num2 >= 0; num2--)
+				for (int i = minDistanceLine - 1; i >= 0; i--)
 				{
-					ImageObject item = (ImageObject) parallelObjects.elementAt(num2);
-					Line pA = ((ImageObject) parallelObjects.elementAt(num2)).getPA();
+					ImageObject item = (ImageObject) parallelObjects.elementAt(i);
+					Line pA = ((ImageObject) parallelObjects.elementAt(i)).getPA();
 					if (pA.marked)
 						break;
-					if (pA.distanceToNextLine > distanceToNextLine * (double) quiteZoneMultiplier)
+					if (pA.distanceToNextLine > distanceToNextLine * quiteZoneMultiplier)
 						break;
 					// Lines are marked once used so no bar joins two groups and the loop
 					// terminates.
 					pA.marked = true;
-					vector2.addElement(0, item);
+					group.addElement(0, item);
 				}
-				for (int num3 = minDistanceLine; num3 < parallelObjects.size(); num3++)
+				for (int i = minDistanceLine; i < parallelObjects.size(); i++)
 				{
-					ImageObject item = (ImageObject) parallelObjects.elementAt(num3);
-					Line pA = ((ImageObject) parallelObjects.elementAt(num3)).getPA();
+					ImageObject item = (ImageObject) parallelObjects.elementAt(i);
+					Line pA = ((ImageObject) parallelObjects.elementAt(i)).getPA();
 					if (pA.marked)
 						break;
 					pA.marked = true;
-					vector2.addElement(item);
+					group.addElement(item);
 					// The forward walk includes the line before the wide gap, since that gap is
 					// measured from it.
-					if (pA.distanceToNextLine > distanceToNextLine * (double) quiteZoneMultiplier)
+					if (pA.distanceToNextLine > distanceToNextLine * quiteZoneMultiplier)
 						break;
 				}
-				if (vector2.size() >= minbars)
-					vector.addElement(vector2);
+				if (group.size() >= minbars)
+					groups.addElement(group);
 				minDistanceLine = getMinDistanceLine(parallelObjects);
 			}
-			return vector;
+			return groups;
 		}
 		private int getMinDistanceLine(Vector objectOs)
 		{
 			// Returns -1 when no unmarked line has a positive gap, which ends grouping.
-			double num = 999999.0;
+			double minDistance = 999999.0;
 			int result = -1;
 			for (int i = 0; i < objectOs.size(); i++)
 			{
 				Line pA = ((ImageObject) objectOs.elementAt(i)).getPA();
-				if (!(pA.marked) && num > pA.distanceToNextLine && pA.distanceToNextLine > 0.0)
+				if (!(pA.marked) && minDistance > pA.distanceToNextLine && pA.distanceToNextLine > 0.0)
 				{
 					result = i;
-					num = pA.distanceToNextLine;
+					minDistance = pA.distanceToNextLine;
 				}
 			}
 			return result;
