@@ -69,7 +69,7 @@ namespace SELTANIA.Vision.Barcode
 				return false;
 			}
 			
-			Int32 num = -1;
+			Int32 digitIndex = -1;
 			// The last 3 elements are left for the stop pattern, so the loop reads digit pairs
 			// until only those remain.
 			while(pointer < barcode.GetLength(0) - 3)
@@ -87,29 +87,29 @@ namespace SELTANIA.Vision.Barcode
 				String p1 = pattern[0] + "" + pattern[2] + "" + pattern[4] + "" + pattern[6] + "" + pattern[8];
 				String p2 = pattern[1] + "" + pattern[3] + "" + pattern[5] + "" + pattern[7] + "" + pattern[9];
 				
-				num = getPatternIndex(set25, 1, p1);
-				if(num == -1)
+				digitIndex = getPatternIndex(set25, 1, p1);
+				if(digitIndex == -1)
 				{
 					addDebug("Pattern not recognized: " + pattern);
 					return false;
 				}
-				cCode += set25[num][0];
+				cCode += set25[digitIndex][0];
 				
-				num = getPatternIndex(set25, 1, p2);
-				if(num == -1)
+				digitIndex = getPatternIndex(set25, 1, p2);
+				if(digitIndex == -1)
 				{
 					addDebug("Pattern not recognized: " + pattern);
 					return false;
 				}
-				cCode += set25[num][0];
+				cCode += set25[digitIndex][0];
 			}
 
 			if(checkSumExpected)
 			{
 				Int32 cs1 = getChecksum(cCode.Substring(0, cCode.Length - 1));
-				// num holds the index of the last decoded digit, which is the check digit compared
-				// against the weighted sum of the digits before it.
-				Int32 cs2 = num;
+				// digitIndex holds the index of the last decoded digit, which is the check digit
+				// compared against the weighted sum of the digits before it.
+				Int32 cs2 = digitIndex;
 				if(cs2 != cs1)
 				{
 					addDebug("Checksum does not match: " + cs2 + " <> " + cs1);

@@ -253,18 +253,17 @@ namespace SELTANIA.Vision.Barcode
 				pattern = getPattern(9, true, patterns);
 				spacer = getPattern(1, true, new String[] {SEPARATOR});
 		
-				Int32 num = -1;
-				num = getPatternIndex(set39, 1, pattern);
-				if(num == -1)
+				Int32 index = getPatternIndex(set39, 1, pattern);
+				if(index == -1)
 				{
 					addDebug("Pattern not recognized: " + pattern);
 					return false;
 				}
 				// The modulo-43 checksum sums the table indices of every data character, including
 				// both halves of a shifted pair.
-				sum += num;
+				sum += index;
 		
-				String char1 = set39[num][0];
+				String char1 = set39[index][0];
 				// In full ASCII mode, $, %, / and + are shift characters: they are combined with
 				// the next character and looked up in set39Ext, where the index is the ASCII code.
 				if(extended && (char1.Equals("$") || char1.Equals("%") || char1.Equals("/") || char1.Equals("+")))
@@ -273,20 +272,20 @@ namespace SELTANIA.Vision.Barcode
 		
 					pattern = getPattern(9, true, patterns);
 					spacer = getPattern(1, true, new String[] {SEPARATOR});
-					num = getPatternIndex(set39, 1, pattern);
+					index = getPatternIndex(set39, 1, pattern);
 		
-					if(num == -1)
+					if(index == -1)
 					{
 						addDebug("Pattern not recognized: " + pattern);
 						return false;
 					}
 		
-					char1 = set39[num][0];
-					sum += num;
+					char1 = set39[index][0];
+					sum += index;
 					pattern = start + char1;
 		
-					num = getPatternIndex(set39Ext, pattern);
-					if(num == -1)
+					index = getPatternIndex(set39Ext, pattern);
+					if(index == -1)
 					{
 						addDebug("Pattern not recognized: " + pattern);
 						return false;
@@ -294,10 +293,10 @@ namespace SELTANIA.Vision.Barcode
 					
 					// Codes of 32 and above are added as characters. Control codes below 32 are
 					// passed to addToCode as numbers.
-					if(num >= 32)
-						addToCode("" + (char)num);
+					if(index >= 32)
+						addToCode("" + (char)index);
 					else
-						addToCode(num);
+						addToCode(index);
 				}
 				else
 				{
@@ -309,24 +308,24 @@ namespace SELTANIA.Vision.Barcode
 			// no check is expected, ordinary data.
 			pattern = getPattern(9, true, patterns);
 			spacer = getPattern(1, true, new String[] {SEPARATOR});
-			Int32 num1 = getPatternIndex(set39, 1, pattern);
+			Int32 lastIndex = getPatternIndex(set39, 1, pattern);
 			if(checkSumExpected)
 			{
-				Int32 num2 = sum % 43;
-				if(num1 != num2)
+				Int32 expectedIndex = sum % 43;
+				if(lastIndex != expectedIndex)
 				{
-					addDebug("Checksum does not match: " + num1 + " <> " + num2);
+					addDebug("Checksum does not match: " + lastIndex + " <> " + expectedIndex);
 					return false;
 				}
 			}
 			else
 			{
-				if(num1 == -1)
+				if(lastIndex == -1)
 				{
 					addDebug("Pattern not recognized: " + pattern);
 					return false;
 				}
-				addToCode(set39[num1][0]);
+				addToCode(set39[lastIndex][0]);
 			}
 			
 			pattern = getPattern(9, true, new String[] {STOP});

@@ -81,14 +81,13 @@ namespace SELTANIA.Vision.Barcode
 				// Only the left table is offered as candidates here, so getPatternIndex below
 				// looks each result up by its width string and returns its digit row.
 				pattern = getPattern(4, true, eanPatternLeft);
-				int num = -1;
-				num = getPatternIndex(setUPCALeft, 1, pattern);
-				if (num == -1)
+				int index = getPatternIndex(setUPCALeft, 1, pattern);
+				if (index == -1)
 				{
 					addDebug("Pattern not recognized: " + pattern);
 					return false;
 				}
-				addToCode(setUPCALeft[num][0]);
+				addToCode(setUPCALeft[index][0]);
 			}
 			pattern = getPattern(5, true, new string[]
 				{
@@ -102,26 +101,25 @@ namespace SELTANIA.Vision.Barcode
 			for (int i = 0; i < 6; i++)
 			{
 				pattern = getPattern(4, true, eanPatternRight);
-				int num = -1;
-				num = getPatternIndex(setUPCARight, 1, pattern);
-				if (num == -1)
+				int index = getPatternIndex(setUPCARight, 1, pattern);
+				if (index == -1)
 				{
 					addDebug("Pattern not recognized: " + pattern);
 					return false;
 				}
-				string text = setUPCARight[num][0];
+				string digit = setUPCARight[index][0];
 				// The sixth right digit is the check digit; it is compared with the value computed
 				// from the eleven digits read so far.
 				if (i == 5)
 				{
-					string text2 = UPCEANCheck(code);
-					if (!text.Equals(text2))
+					string expectedCheck = UPCEANCheck(code);
+					if (!digit.Equals(expectedCheck))
 					{
-						addDebug("Checksum does not match: " + text + " <> " + text2);
+						addDebug("Checksum does not match: " + digit + " <> " + expectedCheck);
 						return false;
 					}
 				}
-				addToCode(text);
+				addToCode(digit);
 			}
 			pattern = getPattern(3, true, new string[]
 				{

@@ -77,7 +77,7 @@ namespace SELTANIA.Vision.Barcode
 				{
 					START
 				});
-			string text = "";
+			string parity = "";
 			if (!pattern.Equals(START))
 			{
 				addDebug("Start pattern code UPCE not recognized: " + pattern);
@@ -86,37 +86,36 @@ namespace SELTANIA.Vision.Barcode
 			for (int i = 0; i < 6; i++)
 			{
 				pattern = getPattern(4, true, patterns);
-				int num = -1;
-				num = getPatternIndex(setUPCEOdd, 1, pattern);
-				if (num == -1)
+				int index = getPatternIndex(setUPCEOdd, 1, pattern);
+				if (index == -1)
 				{
-					num = getPatternIndex(setUPCEEven, 1, pattern);
-					if (num == -1)
+					index = getPatternIndex(setUPCEEven, 1, pattern);
+					if (index == -1)
 					{
 						addDebug("Pattern not recognized: " + pattern);
 						return false;
 					}
 					// A digit found only in the even table marks this position E; the parity
 					// string grows one letter per digit.
-					text += "E";
+					parity += "E";
 				}
 				else
 				{
-					text += "O";
+					parity += "O";
 				}
-				// The digit text comes from row num of setEANLeftA, so that table's rows must be
+				// The digit text comes from row index of setEANLeftA, so that table's rows must be
 				// in digit order 0 to 9.
-				addToCode(setEANLeftA[num][0]);
+				addToCode(setEANLeftA[index][0]);
 			}
 			// The parity string's index in either table is taken as the check digit; a match in the
 			// system 1 table puts the number system digit 1 in front.
-			int patternIndex = getPatternIndex(UPCESystem0, text);
+			int patternIndex = getPatternIndex(UPCESystem0, parity);
 			string system = patternIndex == -1 ? "1" : "";
 			if (patternIndex == -1)
-				patternIndex = getPatternIndex(UPCESystem1, text);
+				patternIndex = getPatternIndex(UPCESystem1, parity);
 			if (patternIndex == -1)
 			{
-				addDebug("Parity not recognized: " + text);
+				addDebug("Parity not recognized: " + parity);
 				return false;
 			}
 			pattern = getPattern(5, true, new string[]
@@ -128,35 +127,35 @@ namespace SELTANIA.Vision.Barcode
 				addDebug("Stop guard pattern of code UPCE not recognized: " + pattern);
 				return false;
 			}
-			string text2 = code;
+			string expanded = code;
 			// The last digit picks the expansion, for example 123450 becomes 1200000345 and 123455
 			// becomes 1234500005.
-			if (text2[5] == '0' || text2[5] == '1' || text2[5] == '2')
+			if (expanded[5] == '0' || expanded[5] == '1' || expanded[5] == '2')
 			{
-				text2 = string.Concat(text2[0], text2[1], text2[5], "0000", text2[2], text2[3], text2[4]);
+				expanded = string.Concat(expanded[0], expanded[1], expanded[5], "0000", expanded[2], expanded[3], expanded[4]);
 			}
-			else if (text2[5] == '3')
+			else if (expanded[5] == '3')
 			{
-				text2 = string.Concat(text2[0], text2[1], text2[2], "00000", text2[3], text2[4]);
+				expanded = string.Concat(expanded[0], expanded[1], expanded[2], "00000", expanded[3], expanded[4]);
 			}
-			else if (text2[5] == '4')
+			else if (expanded[5] == '4')
 			{
-				text2 = string.Concat(text2[0], text2[1], text2[2], text2[3], "00000", text2[4]);
+				expanded = string.Concat(expanded[0], expanded[1], expanded[2], expanded[3], "00000", expanded[4]);
 			}
 			else
 			{
-				text2 = string.Concat(text2[0], text2[1], text2[2], text2[3], text2[4], "0000", text2[5]);
+				expanded = string.Concat(expanded[0], expanded[1], expanded[2], expanded[3], expanded[4], "0000", expanded[5]);
 			}
 			// Converts the parity index into the digit string that becomes the trailing check
 			// digit.
-			string str = string.Concat(patternIndex);
-			string text3 = UPCEANCheck(system + text2);
-			if (!text3.Equals(str))
+			string checkDigit = "" + patternIndex;
+			string expectedCheck = UPCEANCheck(system + expanded);
+			if (!expectedCheck.Equals(checkDigit))
 			{
-				addDebug("Checksum does not match: " + text3 + " <> " + str);
+				addDebug("Checksum does not match: " + expectedCheck + " <> " + checkDigit);
 				return false;
 			}
-			code = system + text2 + str;
+			code = system + expanded + checkDigit;
 			return true;
 		}
 		public override int getSymbology()

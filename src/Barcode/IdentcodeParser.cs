@@ -17,20 +17,20 @@ namespace SELTANIA.Vision.Barcode
 		/// </summary>
 		protected override int getChecksum(string data)
 		{
-			int num = 0;
+			int sum = 0;
 			for (int i = 0; i < data.Length; i++)
 			{
-				int num2 = System.Convert.ToInt32("" + data[i]);
+				int digit = System.Convert.ToInt32("" + data[i]);
 				if (i % 2 == 0)
 				{
-					num += num2 * 4;
+					sum += digit * 4;
 				}
 				else
 				{
-					num += num2 * 9;
+					sum += digit * 9;
 				}
 			}
-			return num % 10;
+			return sum % 10;
 		}
 		public override int getSymbology()
 		{
