@@ -143,18 +143,18 @@ public class Barcode1DReader {
          
          progressMonitor.startSubProcess(1);
          //Convert to back and white
-         RImage inputImage2 = ImageTools.toBackWhite(inputImage);
+         RImage blackWhiteImage = ImageTools.toBackWhite(inputImage);
          progressMonitor.endSubProcess();
 
          //Vectorize the image
          PAVectorizer v = new PAVectorizer();
          progressMonitor.startSubProcess(1);
-         VectorizedImage vim = v.vectorize(inputImage2);
+         VectorizedImage vim = v.vectorize(blackWhiteImage);
          progressMonitor.endSubProcess();
 
          if (debug) {
             try {
-              vim.exportToPNG("vectorized.png",null,inputImage2.getImage(),0,0);
+              vim.exportToPNG("vectorized.png",null,blackWhiteImage.getImage(),0,0);
             }
             catch (System.Exception exc) {
                Console.WriteLine(exc.Message);
@@ -167,7 +167,7 @@ public class Barcode1DReader {
 
 
          progressMonitor.startSubProcess(1);
-         Vector lineObjects = candidateFinder.findBarcodes(vim, inputImage2, false);
+         Vector lineObjects = candidateFinder.findBarcodes(vim, blackWhiteImage, false);
          progressMonitor.endSubProcess();
 
          progressMonitor.startSubProcess(lineObjects.size());
@@ -177,7 +177,7 @@ public class Barcode1DReader {
 
             if (debug) {
                try {
-                  vim.exportToPNG("candidate"+k+".png",((Barcode1DObject)lineObjects.elementAt(k)).getLines(), inputImage2.getImage(), 0,
+                  vim.exportToPNG("candidate"+k+".png",((Barcode1DObject)lineObjects.elementAt(k)).getLines(), blackWhiteImage.getImage(), 0,
                            0);
                }
                catch (System.Exception e) {
@@ -194,7 +194,7 @@ public class Barcode1DReader {
 
             // Even indices of widths are bars and odd ones are spaces, as the parsers read them.
             double[] widths = barsReader.convertBarsToWidths(BarsReader.ALG_AREAS,
-                     inputImage2, currentBarCode);
+                     blackWhiteImage, currentBarCode);
 	    
             if (debug) {
                 System.Console.Write("     Bar Witdhs: ");

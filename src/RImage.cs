@@ -102,8 +102,8 @@ public class RImage {
   public RImage getCopy() {
 
      // Create final image and get handle to its raster
-     Bitmap image2 = new Bitmap(width,height,PixelFormat.Format24bppRgb);
-     Graphics graphics = Graphics.FromImage(image2);
+     Bitmap copy = new Bitmap(width,height,PixelFormat.Format24bppRgb);
+     Graphics graphics = Graphics.FromImage(copy);
      
      // White fill first, so transparent areas of the source become white in the 24bpp copy.
      using (SolidBrush white = new SolidBrush(Color.White))
@@ -111,12 +111,10 @@ public class RImage {
 
      graphics.DrawImage(image,0,0,width,height);
      graphics.Dispose();
-     
-     graphics=null;
 
 
-     // The copy is re-read from image2, so pixels changed with setPixel are not carried over.
-     return new RImage(image2);
+     // The copy is re-read from the new bitmap, so pixels changed with setPixel are not carried over.
+     return new RImage(copy);
      
   }
 

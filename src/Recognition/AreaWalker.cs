@@ -34,24 +34,24 @@ namespace SELTANIA.Vision.Recognition
 		{
 			if (pendingPoints.size() == 0)
 				return null;
-			RPoint rPoint = (RPoint) pendingPoints.elementAt(0);
+			RPoint current = (RPoint) pendingPoints.elementAt(0);
 			pendingPoints.RemoveAt(0);
 			for (int i = 1; i <= 8; i++)
 			{
-				RPoint rPoint2 = image.getNeightbour(rPoint, i);
-				if (rPoint2 != null)
+				RPoint neighbour = image.getNeightbour(current, i);
+				if (neighbour != null)
 				{
-					if (!image.getVisited(rPoint2))
+					if (!image.getVisited(neighbour))
 					{
 						// Pixels are marked visited before the foreground test, so each neighbour
 						// is examined at most once and none is queued twice.
-						image.setVisited(rPoint2);
-						if (image.getPixel(rPoint2) == RImage.FOREGROUND)
-							pendingPoints.addElement(rPoint2);
+						image.setVisited(neighbour);
+						if (image.getPixel(neighbour) == RImage.FOREGROUND)
+							pendingPoints.addElement(neighbour);
 					}
 				}
 			}
-			return rPoint;
+			return current;
 		}
 	}
 }

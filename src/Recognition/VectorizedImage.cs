@@ -68,8 +68,8 @@ namespace SELTANIA.Vision.Recognition
         pLines = lines;
       int x = (int)px;
       int y = (int)py;
-      int width = (int)2000;
-      int height = (int)2000;
+      int width = 2000;
+      int height = 2000;
 			
       // The canvas is a fixed 2000x2000; anything beyond that is clipped.
       using( Bitmap img = new Bitmap( width, height, PixelFormat.Format24bppRgb))

@@ -32,7 +32,7 @@ namespace SELTANIA.Vision.Recognition
       // accepted, and every accepted pixel is overwritten so later calls skip it.
       RPoint p1 = null, p2 = null, pFirst = null;
       SELTANIA.Vision.Util.Vector pts = new SELTANIA.Vision.Util.Vector();
-      int background = 0;
+      int background = RImage.BACKGROUND;
       int backgroundTesting = 1;
 
       // Row-major scan: the start is the topmost, then leftmost, pixel that is still equal to
@@ -81,7 +81,7 @@ namespace SELTANIA.Vision.Recognition
       return new Line( p1.x, p1.y, pFirst.x, pFirst.y);
     }
     
-    private RPoint getNeighbour( RImage image, RPoint p, int foreground)
+    private RPoint getNeighbour( RImage image, RPoint p, int color)
     {
       // The eight neighbours in a fixed order beginning at +x and turning toward +y. The first
       // match wins, which biases the direction of tracing.
@@ -100,7 +100,7 @@ namespace SELTANIA.Vision.Recognition
         RPoint pNext = new RPoint( p.x + d[ i][ 0], p.y + d[ i][ 1]);
         if( ( pNext.x < image.getWidth() - 1) && (pNext.y < image.getHeight() - 1))
           if( ( pNext.x >= 0) && (pNext.y >= 0))
-            if( image.getPixel( (int)pNext.y, (int)pNext.x) == foreground)
+            if( image.getPixel( (int)pNext.y, (int)pNext.x) == color)
               return pNext;
       }
       return null;

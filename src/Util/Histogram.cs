@@ -23,7 +23,7 @@ namespace SELTANIA.Vision.Util
       int sum = 0;
       bool singlechannel = false;
       int n = 0;
-      int i, j, p, r, g, b;
+      int p, r, g, b;
       double grey;
 
       for( int y = 0; y < height; y++)
@@ -120,7 +120,7 @@ namespace SELTANIA.Vision.Util
       int percentage = 10;
       int nPoints;
       if( percentage > 0)
-        nPoints = (int)(image.getWidth() * image.getHeight() * percentage / 200);
+        nPoints = image.getWidth() * image.getHeight() * percentage / 200;
       else
         nPoints = 0;
 
@@ -138,7 +138,7 @@ namespace SELTANIA.Vision.Util
       } while( (!found) && (i < 255));
       t1 = i;
 
-      i = 256;
+      i = MAX;
       sum = 0;
       // Scans downward from grey 255 the same way for the high cut-off t2, which ends at 0 at
       // least.
@@ -157,14 +157,14 @@ namespace SELTANIA.Vision.Util
 
       // The same table is applied to red, green and blue separately, although the cut-offs come
       // from the combined grey histogram.
-      int[] stretchLut = new int[ 256];
+      int[] stretchLut = new int[ MAX];
       int j;
-      for( j = 0; j < 256; j++)
+      for( j = 0; j < MAX; j++)
       {
         int k = j - t1;
         // Maps t1 to 0 and t2 to 256, clamped to 255 on the next lines. Example: with t1=50 and
         // t2=200, grey 125 maps to 128.
-        k = (int)(256 * k/(t2-t1));
+        k = 256 * k/(t2-t1);
         if( k < 0) k = 0;
         if( k > 255) k = 255;
         stretchLut[ j] = k;
@@ -210,11 +210,11 @@ namespace SELTANIA.Vision.Util
       int n_p = width*height;
       // Scales the running pixel count so that the cumulative total over all pixels maps to MAX-1.
       // Example: 10000 pixels gives 0.0255 per pixel.
-      double scale_k = (double)(MAX-1)/(double)n_p;
+      double scale_k = (double)(MAX-1)/n_p;
       for( int i = 0; i < MAX; i++)
       {
         sum += histogram[ i];
-        lut[ i] = (int)Math.Round( (double)(sum*scale_k));
+        lut[ i] = (int)Math.Round( sum*scale_k);
       }
         
       for( int y = 0; y < height; y++) 

@@ -23,24 +23,23 @@ namespace SELTANIA.Vision.Util
 		{
 			int h = image.getHeight();
 			int w = image.getWidth();
-			RImage img = image;
 
 			Histogram histogram = new Histogram(image);
 			int threshold = histogram.getThreshold();
 
-			for (int x = 0; x < h; x++)
+			for (int row = 0; row < h; row++)
 			{
-				for (int y = 0; y < w; y++)
+				for (int col = 0; col < w; col++)
 				{
-					int pixel = image.getGreyPixel(x, y);
+					int pixel = image.getGreyPixel(row, col);
 					if (pixel <= threshold)
-						img.setPixel(x, y, RImage.FOREGROUND);
+						image.setPixel(row, col, RImage.FOREGROUND);
 					else
-						img.setPixel(x, y, RImage.BACKGROUND);
+						image.setPixel(row, col, RImage.BACKGROUND);
 				}
 			}
 
-			return img;
+			return image;
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace SELTANIA.Vision.Progress.core
 		{
 			listener = l;
 			// Each top-level step is worth an equal share; with 4 steps each step adds 25 percent.
-			percentStep = 100.0 / (double)steps;
+			percentStep = 100.0 / steps;
 			numberOfSteps = (int) steps;
 			currentStep = 0;
 			currentPercent = 0.0;
@@ -39,14 +39,14 @@ namespace SELTANIA.Vision.Progress.core
 		{
 			// Maps sub-step progress into the current step's share, e.g. step 5 of 10 in the
 			// second of 4 steps gives 25 + 12.5 = 37.5.
-			double num = step / (double) numberofStepsSubprocess * 100.0;
-			num = num * percentStep / 100.0;
-			num += currentPercent;
+			double percent = step / numberofStepsSubprocess * 100.0;
+			percent = percent * percentStep / 100.0;
+			percent += currentPercent;
 			// Reports are throttled to at most one every two seconds; step boundaries always
 			// report.
 			if (listener != null && DateTime.Now.Subtract(lastReport).TotalSeconds > 2.0)
 			{
-				listener.onProgress(num, "");
+				listener.onProgress(percent, "");
 				lastReport = DateTime.Now;
 			}
 		}
