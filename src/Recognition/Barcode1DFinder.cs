@@ -305,7 +305,7 @@ namespace SELTANIA.Vision.Recognition
 			for (int i = 0; i < objectOs.size(); i++)
 			{
 				Line pA = ((ImageObject) objectOs.elementAt(i)).getPA();
-				if (!(pA.marked) && minDistance > pA.distanceToNextLine && pA.distanceToNextLine > 0.0)
+				if (!pA.marked && minDistance > pA.distanceToNextLine && pA.distanceToNextLine > 0.0)
 				{
 					result = i;
 					minDistance = pA.distanceToNextLine;

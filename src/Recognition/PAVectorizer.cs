@@ -24,7 +24,7 @@ namespace SELTANIA.Vision.Recognition{
 		
 		public VectorizedImage vectorize( RImage image, bool needPA, bool barsMode ) {
 			VectorizedImage vi = new VectorizedImage();
-			Vector ppV = new Vector();
+			Vector objects = new Vector();
 			// The first pass marks pixels as visited while finding objects; this reset gives
 			// calculatePA a clean state.
 			image.initializeVisited();
@@ -36,13 +36,13 @@ namespace SELTANIA.Vision.Recognition{
 				// is rejected.
 				if ( o.getArea() > minArea && o.getArea() < maxArea ) {
 					if ( o.getPerimeterLength() < maxBarLength*8 || !barsMode )
-						ppV.addElement(o);
+						objects.addElement(o);
 				}
 				o = findObject( image );
 			}
 			image.initializeVisited();
-			for ( int i=0; i<ppV.size(); i++ ) {
-				o = (ImageObject)ppV.elementAt( i );
+			for ( int i=0; i<objects.size(); i++ ) {
+				o = (ImageObject)objects.elementAt( i );
 				if ( needPA ) o.calculatePA( image );
 				vi.addObject( o );
 			}
@@ -63,8 +63,7 @@ namespace SELTANIA.Vision.Recognition{
 						// getPixel is called here as (row, column), the opposite order to
 						// getVisited.
 						if ( image.getPixel(currentJ,currentI) == RImage.FOREGROUND ) {
-							ImageObject object1 = new ImageObject( image, new RPoint(currentI,currentJ) );
-							return object1;
+							return new ImageObject( image, new RPoint(currentI,currentJ) );
 						}
 					}
 				currentI++;
