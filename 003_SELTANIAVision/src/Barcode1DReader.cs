@@ -389,8 +389,8 @@ namespace SELTANIA.Vision
             int itotal = 0;
             // Calc mean over image
 
-            int maceyi = 0;
-            int maceyj = 0;
+            int windowRow = 0;
+            int windowCol = 0;
 
 
             for (int x = 0; x < h; x++)
@@ -405,12 +405,12 @@ namespace SELTANIA.Vision
                     {
                         for (int j = 0; j < looksize; ++j)
                         {
-                            maceyi = x - (int)Math.Floor((double)(looksize / 2)) + i;
-                            maceyj = y - (int)Math.Floor((double)(looksize / 2)) + j;
+                            windowRow = x - (int)Math.Floor((double)(looksize / 2)) + i;
+                            windowCol = y - (int)Math.Floor((double)(looksize / 2)) + j;
 
-                            if ((maceyi >= 0 && maceyj >= 0 && maceyi < h) && (maceyj < w))
+                            if ((windowRow >= 0 && windowCol >= 0 && windowRow < h) && (windowCol < w))
                             {
-                                total += image.getGreyPixel(maceyi, maceyj);
+                                total += image.getGreyPixel(windowRow, windowCol);
                                 itotal++;
                             }
                         }

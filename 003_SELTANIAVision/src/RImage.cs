@@ -34,14 +34,14 @@ namespace SELTANIA.Vision
             height = im.Height;
             bmp = new int[width, height];
            
-            System.Drawing.Imaging.BitmapData bimmapData;
+            System.Drawing.Imaging.BitmapData bitmapData;
             
             Rectangle rec = new Rectangle(0, 0, width, height);
             
 
             // Only 32bpp ARGB is locked in its own format, with 4 bytes per pixel; every other
             // format is locked as 24bpp RGB, so it is read as 3 bytes per pixel.
-            bimmapData = im.LockBits(rec, System.Drawing.Imaging.ImageLockMode.ReadOnly, im.PixelFormat == PixelFormat.Format32bppArgb ? im.PixelFormat : PixelFormat.Format24bppRgb);
+            bitmapData = im.LockBits(rec, System.Drawing.Imaging.ImageLockMode.ReadOnly, im.PixelFormat == PixelFormat.Format32bppArgb ? im.PixelFormat : PixelFormat.Format24bppRgb);
 
 
             int bytesPerPixel = 3;
@@ -55,15 +55,15 @@ namespace SELTANIA.Vision
                     // Each pixel is stored in memory as B, G, R, so red sits at offset +2.
                     // ReadByte reads that single byte, so the last pixel reads nothing past the
                     // buffer.
-                    int r = Marshal.ReadByte(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel + 2) & 0xFF;
-                    int g = Marshal.ReadByte(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel + 1) & 0xFF;
-                    int b = Marshal.ReadByte(bimmapData.Scan0, bimmapData.Stride * col + row * bytesPerPixel) & 0xFF;
+                    int r = Marshal.ReadByte(bitmapData.Scan0, bitmapData.Stride * col + row * bytesPerPixel + 2) & 0xFF;
+                    int g = Marshal.ReadByte(bitmapData.Scan0, bitmapData.Stride * col + row * bytesPerPixel + 1) & 0xFF;
+                    int b = Marshal.ReadByte(bitmapData.Scan0, bitmapData.Stride * col + row * bytesPerPixel) & 0xFF;
 
                     bmp[row, col] = (r << 16) + (g << 8) + b;
 
                 }
             }
-            im.UnlockBits(bimmapData);
+            im.UnlockBits(bitmapData);
 
         }
 

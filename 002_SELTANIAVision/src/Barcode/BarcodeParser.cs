@@ -87,23 +87,23 @@ namespace SELTANIA.Vision.Barcode
             {
                 if (movePointer)
                     pointer++;
-                double submit = barcode[p];
+                double val = barcode[p];
                 double[] patterns = knownBarPatterns;
                 if ((p % 2) == 1)
                     patterns = knownSpacePatterns;
                 // Anything at or below the one-module width counts as 1.
-                if (submit <= patterns[1])
+                if (val <= patterns[1])
                 {
                     //Very narrow
                     res += ("1");
                     length++;
                 }
                 else
-                if (submit > patterns[maxModuleSize])
+                if (val > patterns[maxModuleSize])
                 {
                     //Wider
                     res += maxModuleSize;
-                    unmatchedValues[x] = submit - patterns[maxModuleSize];
+                    unmatchedValues[x] = val - patterns[maxModuleSize];
                     length += maxModuleSize;
                 }
                 else
@@ -113,17 +113,17 @@ namespace SELTANIA.Vision.Barcode
                     for (int y = 1; y < maxModuleSize; y++)
                     {
                         double offset = (patterns[y + 1] - patterns[y]) / 2;
-                        if ((submit <= (patterns[y + 1])) && (submit >= (patterns[y + 1] - offset)))
+                        if ((val <= (patterns[y + 1])) && (val >= (patterns[y + 1] - offset)))
                         {
                             res += (y + 1);
-                            unmatchedValues[x] = submit - patterns[y + 1];
+                            unmatchedValues[x] = val - patterns[y + 1];
                             length = length + y + 1;
                             break;
                         }
-                        else if ((submit >= (patterns[y])) && (submit <= (patterns[y] + offset)))
+                        else if ((val >= (patterns[y])) && (val <= (patterns[y] + offset)))
                         {
                             res += (y);
-                            unmatchedValues[x] = submit - patterns[y];
+                            unmatchedValues[x] = val - patterns[y];
                             length += y;
                             break;
                         }

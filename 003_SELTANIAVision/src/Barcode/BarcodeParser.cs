@@ -85,7 +85,7 @@ namespace SELTANIA.Vision.Barcode
 
         /// <summary>
         /// Classifies up to numberOfBars widths, starting at the pointer, into module counts from 1
-        /// to maxModuleSize. The result is a digit string such as "1213". insurance keeps how far
+        /// to maxModuleSize. The result is a digit string such as "1213". errors keeps how far
         /// each width was from its chosen reference; widths classified as 1 keep 0 and are never
         /// adjusted later.
         /// </summary>
@@ -95,7 +95,7 @@ namespace SELTANIA.Vision.Barcode
             int pf = pointer;
 
             string pattern = "";
-            double[] insurance = new double[numberOfBars];
+            double[] errors = new double[numberOfBars];
             int size = 0;
             if (!initializePatterns())
                 return "";
@@ -125,7 +125,7 @@ namespace SELTANIA.Vision.Barcode
                 else if (val > knownPatterns[maxModuleSize])
                 {
                     pattern += maxModuleSize;
-                    insurance[i] = val - knownPatterns[maxModuleSize];
+                    errors[i] = val - knownPatterns[maxModuleSize];
                     size += maxModuleSize;
                 }
                 else
@@ -142,14 +142,14 @@ namespace SELTANIA.Vision.Barcode
                         if (val <= knownPatterns[k + 1] && val >= knownPatterns[k + 1] - middle)
                         {
                             pattern += (k + 1);
-                            insurance[i] = val - knownPatterns[k + 1];
+                            errors[i] = val - knownPatterns[k + 1];
                             size = size + k + 1;
                             break;
                         }
                         else if (val >= knownPatterns[k] && val <= knownPatterns[k] + middle)
                         {
                             pattern += (k);
-                            insurance[i] = val - knownPatterns[k];
+                            errors[i] = val - knownPatterns[k];
                             size += k;
                             break;
                         }
@@ -180,7 +180,7 @@ namespace SELTANIA.Vision.Barcode
                     for (int i = 0; i < pattern.Length; i++)
                     {
 
-                        if (insurance[i] != 0)
+                        if (errors[i] != 0)
                         {
                             int index = Convert.ToInt32("" + pattern[i]);
 
@@ -192,7 +192,7 @@ namespace SELTANIA.Vision.Barcode
                                 if (lowest == -1)
                                     lowest = i;
 
-                                if (insurance[i] < insurance[lowest])
+                                if (errors[i] < errors[lowest])
                                     lowest = i;
 
                             }
@@ -204,7 +204,7 @@ namespace SELTANIA.Vision.Barcode
                                 if (lowest == -1)
                                     lowest = i;
 
-                                if (insurance[i] > insurance[lowest])
+                                if (errors[i] > errors[lowest])
                                     lowest = i;
                             }
                         }
@@ -216,7 +216,7 @@ namespace SELTANIA.Vision.Barcode
 
                         int index = Convert.ToInt32("" + pattern[lowest]);
 
-                        insurance[lowest] = 0;
+                        errors[lowest] = 0;
 
                         if (limit > 0)
                         {
