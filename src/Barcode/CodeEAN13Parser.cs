@@ -192,13 +192,13 @@ public class CodeEAN13Parser : BarcodeParser {
 			addToCode(setEANLeftA[index][0]);
 		}
 
-		int CODE = getPatternIndex(setEANCode,set);
+		int leadingDigit = getPatternIndex(setEANCode,set);
 
-		if (CODE == -1) {
+		if (leadingDigit == -1) {
 			addDebug( "Parity not recognized: "+set);
 			return false;
 		}
-		code = CODE + code;
+		code = leadingDigit + code;
 
 		pattern = getPattern(5,true, new string[] { CENTER });
 				

@@ -61,7 +61,7 @@ namespace SELTANIA.Vision.Recognition{
 				if ( dy < 0 && dx < 0 ) slopeAngle += 180;
 				if ( dy >= 0 && dx < 0 ) slopeAngle += 180;
 				slope=dy / dx;
-				length = Math.Sqrt( (double)(dy*dy+dx*dx) );
+				length = Math.Sqrt( dy*dy+dx*dx );
 			}
 		
 		}
